@@ -1,0 +1,6 @@
+namespace EFT_Proj.DAL.Repo
+{
+    public partial class ReportRepository : RepositoryBase
+    {
+    }
+}

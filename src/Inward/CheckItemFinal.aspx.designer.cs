@@ -1,0 +1,16 @@
+namespace EFT_Proj.Inward
+{
+    public partial class CheckItemFinal
+    {
+        protected global::System.Web.UI.ScriptManager ScriptManager1;
+        protected global::System.Web.UI.UpdatePanel downloadICE;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl divEFTItemList;
+        protected global::System.Web.UI.WebControls.DropDownList ddlBranch;
+        protected global::AjaxControlToolkit.CalendarExtender CalendarExtender1;
+        protected global::System.Web.UI.WebControls.TextBox tbsettDate;
+        protected global::System.Web.UI.WebControls.Image Image1;
+        protected global::System.Web.UI.WebControls.Button ButtonTxList;
+        protected global::System.Web.UI.WebControls.GridView gridviewTxList;
+        protected global::System.Web.UI.WebControls.LinkButton PostBack;
+    }
+}

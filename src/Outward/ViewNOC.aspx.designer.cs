@@ -1,0 +1,23 @@
+namespace EFT_Proj.Outward
+{
+    public partial class ViewNOC
+    {
+        protected global::System.Web.UI.ScriptManager ScriptManager1;
+
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl divEFTItemList;
+
+        protected global::AjaxControlToolkit.CalendarExtender CalendarExtender2;
+
+        protected global::System.Web.UI.WebControls.TextBox tbsettDate;
+
+        protected global::System.Web.UI.WebControls.Image Image1;
+
+        protected global::System.Web.UI.WebControls.Button ButtonTxList;
+
+        protected global::System.Web.UI.WebControls.Panel PanelError;
+
+        protected global::System.Web.UI.WebControls.Label labelError;
+
+        protected global::System.Web.UI.WebControls.GridView gridviewNoCList;
+    }
+}
