@@ -4,6 +4,7 @@ namespace EFT_Proj.DAL.EFTModel
     using System.Data.Entity;
     using System.Data.Entity.Infrastructure;
     using System.Data.Entity.Core.Objects;
+    using System.Linq;
     
     public partial class EFT_NewEntities : DbContext
     {
@@ -18,14 +19,14 @@ namespace EFT_Proj.DAL.EFTModel
     
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
-            // The model is defined by an EDMX file, so building it from code is refused; this
-            // throws if the context is ever used in Code First mode, such as with a connection
-            // string lacking model metadata.
+            // The model is defined by the embedded EFTModel.csdl/.ssdl/.msl, so building it from
+            // code is refused; this throws if the context is ever used in Code First mode, such as
+            // with a connection string lacking model metadata.
             throw new UnintentionalCodeFirstException();
         }
     
         /// <summary>
-        /// Each set maps to a table or view in the EDMX model; renaming a property here without the
+        /// Each set maps to a table or view in EFTModel.csdl; renaming a property here without the
         /// model breaks the mapping at runtime.
         /// </summary>
         public virtual DbSet<AdrIn> AdrIns { get; set; }
@@ -81,28 +82,17 @@ namespace EFT_Proj.DAL.EFTModel
         public virtual DbSet<EFTUserDetail> EFTUserDetails { get; set; }
     
         /// <summary>
-        /// Calls the GetTraceSequence stored procedure. seqNum must be an ObjectParameter the
-        /// caller creates with the output name and type; its Value is filled only after
-        /// ExecuteFunction returns. The int result is the affected-row count reported by the
-        /// procedure, not the sequence number.
+        /// Reserves count numbers (1 when null) of the Sequence row named seqname in one UPDATE and
+        /// puts the first number of the block into seqNum.Value; a block that would pass MaxValue
+        /// restarts at 1. SQLite has no output parameters, so this runs SQL instead of a function
+        /// import. A missing row throws, so the result is always 1, the rows updated.
         /// </summary>
         public virtual int GetTraceSequence(string seqname, Nullable<long> count, ObjectParameter seqNum)
         {
-            // A null argument still needs a typed parameter, so the procedure receives DBNull with
-            // a string type instead of the call failing to bind.
-            var seqnameParameter = seqname != null ?
-                new ObjectParameter("seqname", seqname) :
-                new ObjectParameter("seqname", typeof(string));
-    
-            // count is sent as DBNull when absent; the procedure then decides what a missing count
-            // means.
-            var countParameter = count.HasValue ?
-                new ObjectParameter("count", count) :
-                new ObjectParameter("count", typeof(long));
-    
-            // Parameters are matched to the function import by name, so these names must stay in
-            // step with the EDMX function signature.
-            return ((IObjectContextAdapter)this).ObjectContext.ExecuteFunction("GetTraceSequence", seqnameParameter, countParameter, seqNum);
+            seqNum.Value = this.Database.SqlQuery<long>(
+                "UPDATE Sequence SET Value = CASE WHEN Value + @p1 > MaxValue THEN @p1 ELSE Value + @p1 END WHERE Name = @p0 RETURNING Value - @p1 + 1",
+                seqname, count ?? 1).Single();
+            return 1;
         }
     
         /// <summary>
