@@ -4,13 +4,11 @@ using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using EFT_Proj.BusinessLogic.Core;
 using EFT_Proj.DAL.Entities;
 using EFT_Proj.DAL.Repo;
 using System.Windows;
 using System.Web.Services;
 using System.Web.Script.Services;
-using EFT_Proj.Utilities.CBSProxyService;
 using EFT_Proj.Utilities;
 
 namespace EFT_Proj

@@ -30,7 +30,7 @@ namespace EFT_Proj
         protected void Page_Load(object sender, EventArgs e)
         {
             // Covers the last 7 days through the end of today; the end date is midnight tomorrow.
-            lbMessage.Text = ""+messageRepository.GetMessageCount(branchId: this.BranchId,startDate: DateTime.Now.Date.AddDays(-7),endDate: DateTime.Now.Date.AddDays(1));
+            lbMessage.Text = ""+messageRepository.GetMessageCount(branchID: this.BranchId,from: DateTime.Now.Date.AddDays(-7),to: DateTime.Now.Date.AddDays(1));
             LoadEftSummary();
 
         }

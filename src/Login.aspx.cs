@@ -3,7 +3,6 @@ using EFT_Proj.DAL.EFTModel;
 using EFT_Proj.DAL.Repo;
 using EFT_Proj.Utilities;
 using System;
-using Commlink.Security;
 using System.Data;
 using System.Linq;
 using System.Web;

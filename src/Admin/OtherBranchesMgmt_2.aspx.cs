@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using EFT_Proj.DAL.Interfaces;
 using EFT_Proj.DAL.Repo;
 using System.IO;
 using EFT_Proj.Utilities;

@@ -9,7 +9,6 @@ using EFT_Proj.Utilities;
 using EFT_Proj.DAL.EFTModel;
 using EFT_Proj.DAL.Entities;
 using EFT_Proj.DAL;
-using EFT_Proj.DAL.Include;
 using EFT_Proj.DAL.Repo;
 using EFT_Proj.Mailer;
 using System.Data;
@@ -135,9 +134,9 @@ namespace EFT_Proj.Admin
             limitList.Add(new UserLimitEntity { CheckerLimit = checkerCad, MakerLimit = makerCad, SendLimit = sendCad, Currency = Currency.CAD.ToString() });
 
             string plainPassword = Membership.GeneratePassword(15, 3);
-            var Name = this.TrimmedText(TextBoxName);
-            var FullName = this.TrimmedText(txtFullName);
-            var email = this.TrimmedText(txtEmail);
+            var Name = TextBoxName.TrimmedText();
+            var FullName = txtFullName.TrimmedText();
+            var email = txtEmail.TrimmedText();
 
             UserStatus userStatus = UserStatus.PendingActiveUpdate;
             if (userId == 0)
@@ -151,7 +150,7 @@ namespace EFT_Proj.Admin
 
             bool isCreated = userRepository.CreateUpdateUserEFT(userId, Name, new SHA256Managed().ComputeHash(Encoding.ASCII.GetBytes(plainPassword)),
                 int.Parse(ddlRole.SelectedValue), long.Parse(DropDownListBranch.SelectedValue), (int)userStatus,
-                FullName, this.TrimmedText(txtPhoneNo), this.TrimmedText(txtEmployee), this.TrimmedText(txtEmail), UserName, limitList);
+                FullName, txtPhoneNo.TrimmedText(), txtEmployee.TrimmedText(), txtEmail.TrimmedText(), UserName, limitList);
 
             if (isCreated)
             {

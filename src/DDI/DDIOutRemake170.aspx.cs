@@ -306,7 +306,7 @@ namespace EFT_Proj.DDI
             ddiItem.RecvBranchName = tempRecvBranchName;
             ddiItem.AdrCount = AdrCount;
             ddiItem.AdrIndicator = AdrIndicator;
-            ddiItem.Status = DDIOutStatus.CheckerRemake;
+            ddiItem.Status = (int)DDIOutStatus.CheckerRemake;
             ddiItem.TransactionCode = Convert.ToInt32(ddlTransectionType.SelectedValue); ;
             ddiItem.ReceiverId = tbRcvId.Text;
             ddiItem.ReceiverName = tbRcvName.Text;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using EFT_Proj.BaseClasses;
 using EFT_Proj.DAL.EFTModel;
 using EFT_Proj.DAL.Repo;
 using EFT_Proj.Utilities;

@@ -383,8 +383,8 @@ namespace EFT_Proj.Helper
                         {
                             throw new Exception("Maker limit not found ::: for item number " + (i + 1));
                         }
-                        if (edrOut.AmountDr > userMakerLimit.MakerLimit ||
-                            edrOut.AmountCr > userMakerLimit.MakerLimit)
+                        if (edrOut.AmountDr > (double)userMakerLimit.MakerLimit ||
+                            edrOut.AmountCr > (double)userMakerLimit.MakerLimit)
                         {
                             throw new Exception("Make Limit Exceeded! Limit: " + userMakerLimit.MakerLimit + " ::: for item number " + (i + 1));
                         }
@@ -397,8 +397,8 @@ namespace EFT_Proj.Helper
                         {
                             throw new Exception("Checker limit not found ::: for item number " + (i + 1));
                         }
-                        if (edrOut.AmountDr > userCheckerLimit.CheckerLimit ||
-                            edrOut.AmountCr > userCheckerLimit.CheckerLimit)
+                        if (edrOut.AmountDr > (double)userCheckerLimit.CheckerLimit ||
+                            edrOut.AmountCr > (double)userCheckerLimit.CheckerLimit)
                         {
                             throw new Exception("Checker Limit Exceeded! Limit: " + userCheckerLimit.CheckerLimit + " ::: for item number " + (i + 1));
                         }

@@ -43,5 +43,8 @@ namespace EFT_Proj.Helper
         public static string ReceiverName = "rcvName";
         public static string ReceiverEmail = "recEmail";
         public static string FtNo = "ftNo";
+        public static string DfiAccountNumber = ReceiverAccNum;
+        public static string ReceiverBranch = "rcvBranchName";
+        public static string ReceiverRoutingNum = ReceiverBranchCode;
     }
 }

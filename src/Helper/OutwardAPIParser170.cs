@@ -181,7 +181,7 @@ namespace EFT_Proj.Helper
             bool isError_CbsPosting = false;
             Dictionary<string, string> ftTxIds = new Dictionary<string, string>();
             long user_id = (long)System.Web.HttpContext.Current.Session["user_id"];
-                if (Settings.NeedCBSIntegration)
+                if (Settings.NeedCBSIntegrationOutward)
                 {
                     Dictionary<int, GlAccountDetail> gl_accounts = (Dictionary<int, GlAccountDetail>)(System.Web.HttpContext.Current.Session["gl_accounts"] ?? new Dictionary<int, GlAccountDetail>());
                     var inCurrency = Convert.ToInt32(currency);

@@ -2,8 +2,6 @@ using System;
 using EFT_Proj.Utilities;
 using EFT_Proj.DAL.Repo;
 using EFT_Proj.DAL.EFTModel;
-using iTextSharp.text;
-using iTextSharp.text.pdf;
 using EFT_Proj.Builder;
 
 

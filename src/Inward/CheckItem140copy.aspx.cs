@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.UI.WebControls;
-using AjaxControlToolkit;
 using Allavo.Bacps.CbsMiddleware.CbsProviderProxy.Enumeration;
 using Allavo.Bacps.CbsMiddleware.CbsProviderProxy.Types.TALLATOR;
 using EFT_Proj.DAL.EFTModel;

@@ -257,7 +257,7 @@ namespace EFT_Proj.Inward
                             request.IsOneToMany = false;
 
                             // send FT to CBS 
-                            var ftResponse = CbsMiddlewareRepository170.SendFtProcessOrValidaeRequest(request, isValidate: true, item.Branch.PrivateBranchCode, isCredit);
+                            var ftResponse = CbsMiddlewareRepository170.SendFtProcessOrValidaeRequest(request, isInward: true, item.Branch.PrivateBranchCode, isCredit);
                             if (!ftResponse.Success)
                             {
                                 failed++;
@@ -265,7 +265,7 @@ namespace EFT_Proj.Inward
                                 continue;
                             }
                             request.FtMode = "1";
-                            ftResponse = CbsMiddlewareRepository170.SendFtProcessOrValidaeRequest(request, isValidate: true, item.Branch.PrivateBranchCode, isCredit);
+                            ftResponse = CbsMiddlewareRepository170.SendFtProcessOrValidaeRequest(request, isInward: true, item.Branch.PrivateBranchCode, isCredit);
                             if (!ftResponse.Success)
                             {
                                 failed++;

@@ -1,7 +1,6 @@
 using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using AjaxControlToolkit;
 using System.Data;
 using EFT_Proj.DAL.EFTModel;
 using EFT_Proj.DAL.Repo;

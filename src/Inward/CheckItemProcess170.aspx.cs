@@ -6,7 +6,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
-using AjaxControlToolkit;
 using EFT_Proj.DAL.Entities;
 using EFT_Proj.DAL.Entities.T24Entities;
 using EFT_Proj.Utilities;

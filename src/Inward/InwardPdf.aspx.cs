@@ -9,18 +9,15 @@ using iTextSharp.text.pdf;
 using EFT_Proj.Utilities;
 using EFT_Proj.DAL.Repo;
 using iTextSharp.text;
-using iTextSharp.text.pdf.draw;
 using System.IO;
 using DataTable = System.Data.DataTable;
 using System.Data;
 using System.Collections;
-using Microsoft.Reporting.WebForms;
 using System.Web.UI.HtmlControls;
 using DataRow = System.Data.DataRow;
 
 using EFT_Proj.DAL.Entities;
 using EFT_Proj.DAL.EFTModel;
-using EFT_Proj.Utilities.DALUtilities;
 using EFT_Proj.DAL;
 using System.Runtime;
 
@@ -199,7 +196,7 @@ namespace EFT_Proj.Inward
             string details = "";
             foreach (var item in items)
             {
-                details += "\r\nBusiness Date: " + item.SettlementDate.ToString("dd/MM/yy") + " Info: " + (string.IsNullOrWhiteSpace(item.CompanyEntryDesc)?"N/A":item.CompanyEntryDesc) + "\r\nBeneficiary Name: " + item.ReceiverName + ", " + "A/C: " + item.DfiAccountNumber + "\r\n" + "TK:" + string.Format("{0:###,##,##,###.00}", item.AmountCr) + "/= " + "(" + item.AmountCr.ToString().changeToWordsNew() + ").\r\n\r\n";
+                details += "\r\nBusiness Date: " + item.SettlementDate.ToString("dd/MM/yy") + " Info: " + (string.IsNullOrWhiteSpace(item.CompanyEntryDesc)?"N/A":item.CompanyEntryDesc) + "\r\nBeneficiary Name: " + item.ReceiverName + ", " + "A/C: " + item.DfiAccountNumber + "\r\n" + "TK:" + string.Format("{0:###,##,##,###.00}", item.AmountCr) + "/= " + "(" + DALUtilities.ConvertAmountToText.changeToWordsNew(item.AmountCr.ToString()) + ").\r\n\r\n";
             }
             return details;
         }
@@ -247,7 +244,7 @@ namespace EFT_Proj.Inward
 
                     ev.rightHeader = "Transaction Code: 07";
 
-                    var invFont = FontFactory.GetFont("Helvetica", 12, Font.NORMAL, BaseColor.BLACK);
+                    var invFont = FontFactory.GetFont("Helvetica", 12, Font.NORMAL, BaseColor.Black);
 
                     iTextSharp.text.Paragraph TextBody1 = new iTextSharp.text.Paragraph();
                     var totalamount = items.Sum(i => i.AmountCr);
@@ -255,7 +252,7 @@ namespace EFT_Proj.Inward
                     TextBody1.Add(new iTextSharp.text.Phrase("\r\nFrom: " + branchName + "                                         Date: " + DateTime.Now.ToString("dd/MM/yy"), invFont));
                     TextBody1.Add(new iTextSharp.text.Phrase("\r\nTo: " + receiverBranchName + " ", invFont));
                     TextBody1.Add(new iTextSharp.text.Phrase("\r\n                                                                               No : " + dispatch, invFont));
-                    TextBody1.Add(new iTextSharp.text.Phrase("\r\n\r\n We have credited TK-" + string.Format("{0:###,##,##,###.00}", totalamount) + "/= " + "(" + totalamount.ToString().changeToWordsNew() + ")  " + "through 115 BRIRAZO Regional General Account / 119 BRIRAZO Central General Account. Please deduct it from your Account.\r\n\r\nDetails:" + details + "\r\n\r\n\r\n\r\n\r\n\r\n\r\n\r\n\r\n\r\nAuthorised Signatures\r\n\r\n\r\n\r\n\r\n\rFirst Signatory _______________________        Second Signatory _______________________\r\n\r\n\r\n\r\n(This is an Electronic Fund Transfer Transaction)", invFont));
+                    TextBody1.Add(new iTextSharp.text.Phrase("\r\n\r\n We have credited TK-" + string.Format("{0:###,##,##,###.00}", totalamount) + "/= " + "(" + DALUtilities.ConvertAmountToText.changeToWordsNew(totalamount.ToString()) + ")  " + "through 115 BRIRAZO Regional General Account / 119 BRIRAZO Central General Account. Please deduct it from your Account.\r\n\r\nDetails:" + details + "\r\n\r\n\r\n\r\n\r\n\r\n\r\n\r\n\r\n\r\nAuthorised Signatures\r\n\r\n\r\n\r\n\r\n\rFirst Signatory _______________________        Second Signatory _______________________\r\n\r\n\r\n\r\n(This is an Electronic Fund Transfer Transaction)", invFont));
 
                     document.Add(TextBody1);
 
@@ -363,8 +360,8 @@ namespace EFT_Proj.Inward
                 PdfPTable table1 = new PdfPTable(3);
                 table1.TotalWidth = doc.PageSize.Width;
 
-                iTextSharp.text.Font invFont = iTextSharp.text.FontFactory.GetFont("Times-Roman", 12, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.BLACK);
-                iTextSharp.text.Font invFontX = iTextSharp.text.FontFactory.GetFont("Times-Roman", 12, iTextSharp.text.Font.BOLDITALIC, iTextSharp.text.BaseColor.BLACK);
+                iTextSharp.text.Font invFont = iTextSharp.text.FontFactory.GetFont("Times-Roman", 12, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black);
+                iTextSharp.text.Font invFontX = iTextSharp.text.FontFactory.GetFont("Times-Roman", 12, iTextSharp.text.Font.BOLDITALIC, iTextSharp.text.BaseColor.Black);
 
                 PdfPCell cell = new PdfPCell(new Phrase(reportName + "\r\n\r\nBusiness Date: " + string.Format("{0:dd-MM-yyyy}",BusinessDate), invFontX));
                 cell.BorderWidth = 0;
@@ -393,9 +390,9 @@ namespace EFT_Proj.Inward
                 PdfPTable table1 = new PdfPTable(3);
                 table1.TotalWidth = doc.PageSize.Width;
 
-                iTextSharp.text.Font invFont = iTextSharp.text.FontFactory.GetFont("Times-Roman", 12, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.BLACK);
-                iTextSharp.text.Font invFontTitle = iTextSharp.text.FontFactory.GetFont("Times-Roman", 16, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.BLACK);
-                iTextSharp.text.Font invFontX = iTextSharp.text.FontFactory.GetFont("Times-Roman", 12, iTextSharp.text.Font.BOLDITALIC, iTextSharp.text.BaseColor.BLACK);
+                iTextSharp.text.Font invFont = iTextSharp.text.FontFactory.GetFont("Times-Roman", 12, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black);
+                iTextSharp.text.Font invFontTitle = iTextSharp.text.FontFactory.GetFont("Times-Roman", 16, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black);
+                iTextSharp.text.Font invFontX = iTextSharp.text.FontFactory.GetFont("Times-Roman", 12, iTextSharp.text.Font.BOLDITALIC, iTextSharp.text.BaseColor.Black);
 
                 PdfPCell cell = new PdfPCell(new Phrase("Form (ACF- 30)\r\n\r\n" + reportName + "\r\n ", invFontX));
                 cell.BorderWidth = 0;
@@ -441,7 +438,7 @@ namespace EFT_Proj.Inward
             PdfPTable table = new PdfPTable(3);
             table.TotalWidth = doc.PageSize.Width;
 
-            iTextSharp.text.Font invFont = iTextSharp.text.FontFactory.GetFont("Times-Roman", 10, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.BLACK);
+            iTextSharp.text.Font invFont = iTextSharp.text.FontFactory.GetFont("Times-Roman", 10, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black);
             
 
             Paragraph p = new Paragraph("", invFont);

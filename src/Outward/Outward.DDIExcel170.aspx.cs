@@ -12,14 +12,12 @@ using EFT_Proj.Utilities;
 using System.IO;
 using Excel;
 using EFT_Proj.DAL.EFTModel;
-using EFT_Proj.DAL.Entities.EFTModel;
 using Newtonsoft.Json;
 using EFT_Proj.DAL.Entities.T24Entities;
 using System.Drawing;
 using EFT_Proj.DAL.Entities;
 using static EFT_Proj.Utilities.Constants;
 using System.Net.Mail;
-using EFT_Proj.DAL.Entities.CommonModel;
 
 namespace EFT_Proj.Outward
 {

@@ -1,5 +1,3 @@
-using Commlink.Security;
-using EFT_Proj.Business.BatchBusiness;
 using EFT_Proj.DAL.Entities;
 using EFT_Proj.DAL.EFTModel;
 using EFT_Proj.DAL.Repo;

@@ -8,7 +8,6 @@ using EFT_Proj.DAL.Entities;
 using EFT_Proj.DAL.EFTModel;
 using EFT_Proj.DAL.Repo;
 using EFT_Proj.Utilities;
-using EFT_Proj.Utilities.BusinessLogic;
 
 namespace EFT_Proj.Outward
 {

@@ -3,7 +3,6 @@ using Commlink.Bacps.CbsMiddleware.CbsProviderProxy.Types.TALLATOR;
 using EFT_Proj.DAL.EFTModel;
 using EFT_Proj.DAL.Repo;
 using EFT_Proj.Utilities;
-using EFT_Proj.Utilities.Odbc.Extensions;
 using Excel;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using EFT_Proj.DAL.EFTModel;
 using EFT_Proj.DAL.Repo;
 using EFT_Proj.DAL.Entities;
 using EFT_Proj.Utilities;
-using FluentDateTime;
 using EFT_Proj.DAL.Entities.T24Entities;
 
 namespace EFT_Proj.Outward

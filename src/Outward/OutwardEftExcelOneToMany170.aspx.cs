@@ -10,9 +10,6 @@ using System.Web.Http;
 using System.Web.Http.Results;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Commlink.Security.BLL;
-using Commlink.Security.Entity;
-using CustomExtensions;
 using EFT_Proj.Utilities;
 using Excel;
 using EFT_Proj.DAL.EFTModel;
@@ -94,7 +91,7 @@ namespace EFT_Proj.Outward
         {
             if (!IsPostBack)
             {
-                ddlCurrency.DataBindShortcut(CommonUtils.GetAllowedCurrencyList(Convert.ToBoolean(Session["branch_is_ad"])));
+                ddlCurrency.DataBindShortcut(CommonUtils.GetAllowedCurrencyList(Convert.ToBoolean(Session["branch_is_ad"])), "name", "value");
                 CheckOperationPermission();
 
                 totalDr = totalCr = count = 0; // Global Variable

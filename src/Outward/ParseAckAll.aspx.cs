@@ -58,7 +58,7 @@ namespace EFT_Proj.Outward
         private IEnumerable<BatchOut> GetItems()
         {
             // Only Sent batches that have a non-empty batch file name are eligible.
-            return batchRepo.GetBatchOutByStatus(BatchOutStatus.Sent).Where(i => i.FileNameBatch != null && !i.FileNameBatch.Equals("")).ToList();
+            return batchRepo.GetBatchOutByStatus((int)BatchOutStatus.Sent).Where(i => i.FileNameBatch != null && !i.FileNameBatch.Equals("")).ToList();
         }
 
         /// <summary>

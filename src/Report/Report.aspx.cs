@@ -8,7 +8,6 @@ using EFT_Proj.DAL.EFTModel;
 using EFT_Proj.DAL.Repo;
 using EFT_Proj.Utilities;
 using Microsoft.Reporting.WebForms;
-using EFT_Proj.Utilities.Auxilliary;
 using System.Web.UI;
 using EFT_Proj.DAL;
 using System.Web.UI.HtmlControls;

@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using EFT_Proj.DAL.Entities;
-using EFT_Proj.Models;
 using System.Web.UI.WebControls.WebParts;
 
 namespace EFT_Proj.Utilities
@@ -131,7 +130,7 @@ namespace EFT_Proj.Utilities
             return session.Get<long>("user_id");
         }
 
-        public static void DropdownSelect(this DropDownList ddl, string valueField, string textField) {
+        public static void DropdownSelect(this DropDownList ddl, string valueField, string textField = null) {
             try {
                 ListItem item = ddl.Items.FindByValue(valueField);
 

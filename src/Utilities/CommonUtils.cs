@@ -38,6 +38,10 @@ namespace EFT_Proj.Utilities
             return GlAccounts.FirstOrDefault(x => x.CurrencyCode == currency && x.GlAccountType == tnxType)?.CompanyId ?? "";
         }
 
+        public static DAL.Entities.GlAccountDetail GetAccountNumberByCurrency(int currency, Dictionary<int, DAL.Entities.GlAccountDetail> glAccounts) {
+            return glAccounts.TryGetValue(currency, out var account) ? account : null;
+        }
+
         public static Allavo.Bacps.CbsMiddleware.CbsProviderProxy.Enumeration.CurrencyName EFTToCBSCurrencyConverter(Currency eftCurr) {
             switch (eftCurr) {
                 case Currency.BDT:

@@ -5,7 +5,6 @@ using System.Web.UI.WebControls;
 using EFT_Proj.DAL.EFTModel;
 using System.Web.UI;
 using System.Web;
-using EFT_Proj.Models;
 
 namespace EFT_Proj.Utilities
 {
@@ -44,7 +43,9 @@ namespace EFT_Proj.Utilities
         }
 
 
-        public static long GetSequenceNumber(this EFT_NewEntities db, string seqName, int count) {
+        public static T GetNew<T>(this EFT_NewEntities db) where T : DAL.Repo.RepositoryBase, new() => DAL.Repo.RepositoryBase.GetNew<T>(db);
+
+        public static long GetSequenceNumber(this EFT_NewEntities db, string seqName, int count = 1) {
             lock (dblock) {
                 var outParam = new ObjectParameter("SeqNum", typeof(Int64));
                 db.GetTraceSequence(seqName, count, outParam);

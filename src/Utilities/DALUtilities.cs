@@ -1,5 +1,4 @@
 using EFT_Proj.DAL.EFTModel;
-using EFT_Proj.DAL.EFTModel.CustomTypes;
 using EFT_Proj.DAL.Entities;
 using EFT_Proj.DAL.Repo;
 using Timer = System.Timers.Timer;
@@ -16,9 +15,7 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
-using Excel;
 using System.Web;
-using Commlink.Security.Encryption;
 
 using EFT_Proj.DAL;
 
@@ -26,12 +23,11 @@ using DataRow = System.Data.DataRow;
 using DataTable = System.Data.DataTable;
 using Commlink.Security.CustomTypes;
 using Commlink.Security;
-using Commlink.Security.Util;
 
 
 namespace EFT_Proj.Utilities
 {
-    public class DALUtilities
+    public static class DALUtilities
     {
         public static Dictionary<long, string> ActiveSession = new Dictionary<long, string>();
         /*Returns active sessionId against a userId*/
@@ -133,7 +129,7 @@ namespace EFT_Proj.Utilities
             return b1;
         }
         /*Verifies routing number*/
-        public static bool VerifyCheckDigit(string routing)
+        public static bool VerifyCheckDigit(this string routing)
         {
             try
             {
@@ -176,7 +172,7 @@ namespace EFT_Proj.Utilities
         }
 
         /*Returns list of enumNames and enums from a enum*/
-        public static List<Enum2NameValue> getNameValueFromEnum(Type enumType)
+        public static List<Enum2NameValue> getNameValueFromEnum(this Type enumType)
         {
             List<Enum2NameValue> lst = new List<Enum2NameValue>();
             var strings = System.Enum.GetNames(enumType).ToList();
@@ -189,7 +185,7 @@ namespace EFT_Proj.Utilities
         }
 
         /*Returns list of enumNames and enums from a enum excluding the enums in parameter list of integers*/
-        public static List<Enum2NameValue> getNameValueFromEnum(Type enumType, List<int> exclude)
+        public static List<Enum2NameValue> getNameValueFromEnum(this Type enumType, List<int> exclude)
         {
             if (exclude == null || exclude.Count < 1)
                 return getNameValueFromEnum(enumType);
@@ -227,7 +223,7 @@ namespace EFT_Proj.Utilities
             return IsDebit(Convert.ToInt32(transactionCode), applicationState);
         }
 
-        public static bool IsDebit(int transactionCode, HttpApplicationState applicationState)
+        public static bool IsDebit(this int transactionCode, HttpApplicationState applicationState)
         {
             Dictionary<int, TransactionCode> txnCodeList = (Dictionary<int, TransactionCode>)applicationState[Settings.TRANSACTION_CODES_DICT];
             return txnCodeList[transactionCode].IsDebit;
@@ -235,7 +231,7 @@ namespace EFT_Proj.Utilities
 
         #region get bank-list dictionary from app_state separate function just in case
 
-        public static Dictionary<string, BankDetail> GetBankListFromApplication(HttpApplicationState application)
+        public static Dictionary<string, BankDetail> GetBankListFromApplication(this HttpApplicationState application)
         {
             return (Dictionary<string, BankDetail>)application["bank_details"];
         }
@@ -249,7 +245,7 @@ namespace EFT_Proj.Utilities
             catch { return bankCode; }
         }
 
-        public static BankDetail GetBankDetailFromAppBankList(HttpApplicationState application, string bankCode)
+        public static BankDetail GetBankDetailFromAppBankList(this HttpApplicationState application, string bankCode)
         {
             try
             {
@@ -502,7 +498,7 @@ namespace EFT_Proj.Utilities
             return true;
         }
 
-        public static T GetEnumValue<T>(string s) where T : struct
+        public static T GetEnumValue<T>(this string s) where T : struct
         {
             T returnEnum;
 

@@ -7,7 +7,7 @@ using System.Web;
 
 namespace EFT_Proj.Utilities
 {
-    public class FileUtil
+    public static class FileUtil
     {
 
         public static List<FileInfo> FilesInDir(string strPath, string type)
@@ -22,7 +22,7 @@ namespace EFT_Proj.Utilities
                 return new List<FileInfo>();
             }
         }
-        public static FileInfo getFileInfo(string strPath, string type)
+        public static FileInfo getFileInfo(this string strPath, string type)
         {
             try
             {

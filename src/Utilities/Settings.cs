@@ -6,14 +6,10 @@ using System.Linq;
 using System.Web;
 using System.Web.UI;
 using EFT_Proj.DAL.Entities;
-using EFT_Proj.DataAccessLayer.Interfaces;
-using EFT_Proj.Views.ReportViews;
 using EFT_Proj.Utilities;
 using System.Text.RegularExpressions;
 using System.Web.Configuration;
-using EFT_Proj.EFT;
 using log4net;
-using FluentDateTime;
 using System.Collections.Specialized;
 
 namespace EFT_Proj.Utilities

@@ -8,5 +8,6 @@ namespace EFT_Proj.DAL.EFTModel
         public long ID { get; set; }
         public string Name { get; set; }
         public string AccountNo { get; set; }
+        public bool isvalidated { get; set; }
     }
 }

@@ -1,6 +1,5 @@
 using EFT_Proj.DAL.EFTModel;
 using EFT_Proj.Utilities;
-using EFT_Proj.Utilities.DALUtilities;
 using System;
 using System.Web;
 

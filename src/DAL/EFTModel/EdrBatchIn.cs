@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using EFT_Proj.Utilities;
-using EFT_Proj.Utilities.DALUtilities;
+using static EFT_Proj.Utilities.DALUtilities;
 
 namespace EFT_Proj.DAL.EFTModel
 {

@@ -3,7 +3,7 @@ namespace EFT_Proj.DAL.EFTModel
     using System;
     using System.Collections.Generic;
     using EFT_Proj.Utilities;
-    using EFT_Proj.Utilities.DALUtilities;
+    using static EFT_Proj.Utilities.DALUtilities;
 
     /// <summary>
     /// Same flat incoming row as EdrBatchIn, with core-banking account, posting and maker/checker

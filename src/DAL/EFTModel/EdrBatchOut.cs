@@ -1,6 +1,6 @@
 using EFT_Proj.DAL.EFTModel;
 using EFT_Proj.Utilities;
-using EFT_Proj.Utilities.DALUtilities;
+using static EFT_Proj.Utilities.DALUtilities;
 using System;
 using System.Web;
 using System.Collections.Generic;

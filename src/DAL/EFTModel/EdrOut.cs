@@ -6,6 +6,11 @@ namespace EFT_Proj.DAL.EFTModel
 {
     public class EdrOut
     {
+        public enum ItemTypes
+        {
+            OUTDIS = 2, // dishonour of an IR (1) child; contested dishonours of it come back as 3
+        }
+
         /// <summary>
         /// Addenda and child-entry collections start empty so a new entry can take them before
         /// saving.

@@ -1,6 +1,4 @@
-using EFT_Proj.DAL.DataHelper;
 using EFT_Proj.DAL.EFTModel;
-using EFT_Proj.DAL.EFTModel.CustomModels;
 using EFT_Proj.Utilities;
 using System.Data.Entity;
 using System.Transactions;

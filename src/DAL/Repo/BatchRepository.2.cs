@@ -5,9 +5,7 @@ using System.Web;
 using EFT_Proj.DAL.EFTModel;
 using EFT_Proj.DAL.Entities;
 using EFT_Proj.DAL.Extra;
-using EFT_Proj.DAL.Helpers;
 using EFT_Proj.Mailer;
-using EFT_Proj.ServiceHelpers.GenericServices;
 using EFT_Proj.Utilities;
 
 namespace EFT_Proj.DAL.Repo

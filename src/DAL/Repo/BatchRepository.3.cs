@@ -7,11 +7,7 @@ using System.Net.Http;
 using System.Data.Entity;
 using EFT_Proj.DAL.EFTModel;
 using System.Reflection;
-using LanguageResources;
-using EFT_Proj.PdfGenerator;
 using System.Web;
-using EFT_Proj.PdfGenerator.BatchPdfGen;
-using EFT_Proj.FormatingClasses;
 using EFT_Proj.DAL.Entities;
 
 namespace EFT_Proj.DAL.Repo

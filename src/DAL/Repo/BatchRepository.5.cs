@@ -4,10 +4,7 @@ using System.Data.Entity;
 using System.Data.Entity.Validation;
 using System.Linq;
 using System.Web;
-using EFT_Proj.DAL.AccountModels;
-using EFT_Proj.DAL.DTO;
 using EFT_Proj.DAL.EFTModel;
-using EFT_Proj.DAL.EFTModelNeft;
 using EFT_Proj.Utilities;
 
 namespace EFT_Proj.DAL.Repo
@@ -432,7 +429,7 @@ namespace EFT_Proj.DAL.Repo
             return DB.EdrOuts.Where
                 (x => x.BatchOut.BatchNumber.Equals("DDI")
                     && x.BatchOut.Status==(int)BatchOutStatus.ReadyForTransaction
-                && (branchid == 0 || (x.BatchOut.BranchIdFK == branchid && x.AccountFrom == branchid))
+                && (branchid == 0 || x.BatchOut.BranchIdFK == branchid)
                 && (x.SettlementDate >= fromDate && x.SettlementDate <= toDate)
                 && (x.EdrOut1.Count == 0 || x.EdrOut1.Any(y => y.SettlementDate >= retFromDate && y.SettlementDate <= retToDate))
     ).ToList();

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using System.Data;
-using EFT_Proj.DAL.DataHelper;
 using EFT_Proj.DAL.EFTModel;
-using EFT_Proj.DAL.EFTModel.CustomModels;
 using EFT_Proj.Utilities;
 using System.Data.Entity;
 using System.Transactions;
@@ -12,8 +10,6 @@ using EFT_Proj.DAL.Entities;
 using System.Web;
 using System.Web.Hosting;
 using log4net;
-using EFT_Proj.DAL.ViewModel;
-using FluentDateTime;
 
 namespace EFT_Proj.DAL.Repo
 {

@@ -4,7 +4,6 @@ using EFT_Proj.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CbsMiddlewareCbsProviderProxy;
 
 namespace EFT_Proj.DAL.Repo
 {
@@ -210,6 +209,47 @@ namespace EFT_Proj.DAL.Repo
             dateTo = dateTo.Date.AddDays(1);
             return DB.BatchOuts.Where(b => (p == 0 || b.BranchIdFK == p) && (b.EffectiveEntryDate >= effEntryDate && b.EffectiveEntryDate < dateTo)
                                     && b.Status != 0).OrderBy(b => b.BranchIdFK).ThenBy(b => b.Status);
+        }
+
+        internal IEnumerable<EdrBatchIn> InwardItemsByDate(DateTime dateFrom, DateTime dateTo, long branchId)
+        {
+            dateFrom = dateFrom.Date;
+            dateTo = dateTo.Date.AddDays(1);
+            var type = (int)ItemType.In;
+            return DB.EdrBatchIns.Where(e => (branchId == 0 || e.BranchIdFK == branchId) && e.ItemType == type
+                                    && e.SettlementDate >= dateFrom && e.SettlementDate < dateTo).OrderBy(e => e.BranchIdFK).ToList();
+        }
+
+        /// <summary>
+        /// Empty criteria are skipped: no date (MinValue), amounts 0, empty name or account, bank "0".
+        /// The bank code is matched against the first digits of the other bank's routing number.
+        /// </summary>
+        internal IEnumerable<EdrBatchIn> SearchInwardItems(DateTime dateFrom, DateTime dateTo, double amntFrom, double amntTo,
+            string recvName, string bankCode, string recvAcc, int type, int currency)
+        {
+            bool anyDate = dateFrom == DateTime.MinValue, anyAmount = amntFrom == 0 && amntTo == 0, anyBank = bankCode == "0";
+            dateFrom = dateFrom.Date;
+            dateTo = dateTo.Date.AddDays(1);
+            return DB.EdrBatchIns.Where(e => e.ItemType == type && e.Currency == currency
+                                    && (anyDate || (e.SettlementDate >= dateFrom && e.SettlementDate < dateTo))
+                                    && (anyAmount || (e.AmountCr + e.AmountDr >= amntFrom && e.AmountCr + e.AmountDr <= amntTo))
+                                    && (recvName == "" || e.ReceiverName.Contains(recvName))
+                                    && (recvAcc == "" || e.DfiAccountNumber.Contains(recvAcc))
+                                    && (anyBank || e.OrigBank.StartsWith(bankCode))).OrderBy(e => e.SettlementDate).ToList();
+        }
+
+        internal IEnumerable<EdrBatchOut> SearchOutwardItems(DateTime dateFrom, DateTime dateTo, double amntFrom, double amntTo,
+            string recvName, string bankCode, string recvAcc, int type, int currency)
+        {
+            bool anyDate = dateFrom == DateTime.MinValue, anyAmount = amntFrom == 0 && amntTo == 0, anyBank = bankCode == "0";
+            dateFrom = dateFrom.Date;
+            dateTo = dateTo.Date.AddDays(1);
+            return DB.EdrBatchOuts.Where(e => e.ItemType == type && e.Currency == currency
+                                    && (anyDate || (e.SettlementDate >= dateFrom && e.SettlementDate < dateTo))
+                                    && (anyAmount || (e.AmountCr + e.AmountDr >= amntFrom && e.AmountCr + e.AmountDr <= amntTo))
+                                    && (recvName == "" || e.ReceiverName.Contains(recvName))
+                                    && (recvAcc == "" || e.DfiAccountNumber.Contains(recvAcc))
+                                    && (anyBank || e.ReceivingBankRt.StartsWith(bankCode))).OrderBy(e => e.SettlementDate).ToList();
         }
 
         /// <summary>

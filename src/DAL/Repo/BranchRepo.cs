@@ -8,7 +8,6 @@ using EFT_Proj.Utilities;
 using System.Data.Entity;
 using System.Collections;
 using System.ComponentModel.DataAnnotations.Schema;
-using Microsoft.Ajax.Utilities;
 using System.Web.UI;
 using EFT_Proj.DAL.Entities;
 

@@ -1,4 +1,3 @@
-using Excel;
 
 namespace EFT_Proj.DAL.Repo
 {

@@ -1,7 +1,5 @@
-using EFT_Proj.Core.Helper;
 using EFT_Proj.DAL.EFTModel;
 using EFT_Proj.DAL.Entities;
-using EFT_Proj.DAL.Entities.PagingModels;
 
 using System;
 using System.Collections.Generic;

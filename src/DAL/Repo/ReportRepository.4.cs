@@ -269,6 +269,36 @@ namespace EFT_Proj.DAL.Repo
             return rows;
         }
 
+        public IEnumerable<EdrBatchOut> GetOutwardItemsOnly(DateTime settDate, DateTime next, long branch_id, string ownBank, int type)
+        {
+            settDate = settDate.Date;
+            next = next.Date.AddDays(1);
+            var rows = DB.EdrBatchOuts.Where(edrBatch => edrBatch.SettlementDate >= settDate && edrBatch.SettlementDate < next && edrBatch.ItemType == type && ((branch_id == 0 && edrBatch.BankCode == ownBank) || edrBatch.BranchIdFK == branch_id)).ToList();
+            return rows;
+        }
+
+        /// <summary>
+        /// Like GetOutwardItemsOnly, for returns of our outward items: each row also gets the
+        /// settlement date and receiving routing number of the outward item it returns.
+        /// </summary>
+        public IEnumerable<EdrBatchOut> GetOutwardItemsForInRetOnly(DateTime settDate, DateTime next, long branch_id, string ownBank, int type)
+        {
+            settDate = settDate.Date;
+            next = next.Date.AddDays(1);
+            var rows = (from edrBatch in DB.EdrBatchOuts
+                        where edrBatch.SettlementDate >= settDate && edrBatch.SettlementDate < next && edrBatch.ItemType == type
+                              && ((branch_id == 0 && edrBatch.BankCode == ownBank) || edrBatch.BranchIdFK == branch_id)
+                        join parent in DB.EdrOuts on edrBatch.ParentEdrOut equals (long?)parent.EdrOutId into parents
+                        from parent in parents.DefaultIfEmpty()
+                        select new { edrBatch, SettDate = (DateTime?)parent.SettlementDate, parent.ReceivingBankRt }).ToList();
+            foreach (var row in rows)
+            {
+                row.edrBatch.parentSettDate = row.SettDate;
+                row.edrBatch.parentRecvRoutingNo = row.ReceivingBankRt;
+            }
+            return rows.Select(row => row.edrBatch).ToList();
+        }
+
 
     }
 }

@@ -42,5 +42,10 @@ namespace EFT_Proj.DAL.Repo
             // Sorted by bank code after filling, so input order of banks_all does not matter.
             return rpt.OrderBy(b => b.Code).ToList();
         }
+
+        public List<DatewiseSettlement_Result> GetDatewiseSettlementReportSP(DateTime settDate, DateTime next, string ownBank, int currency, int session)
+        {
+            return DB.DatewiseSettlement(ownBank, settDate.Date, next.Date, currency, session).ToList();
+        }
     }
 }

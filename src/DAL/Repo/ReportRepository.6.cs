@@ -6,7 +6,6 @@ using System.Web.UI;
 using EFT_Proj.DAL.EFTModel;
 using EFT_Proj.DAL.Entities;
 using EFT_Proj.Utilities;
-using FluentDateTime;
 using ReportItemEntity = EFT_Proj.DAL.Entities.ItemEntity;
 
 namespace EFT_Proj.DAL.Repo
@@ -131,6 +130,29 @@ namespace EFT_Proj.DAL.Repo
                 // Null routing numbers become an empty-string key. Duplicate keys make
                 // ToDictionary throw, and that ends in the null return below.
                 var ourbranchDR = DB.Branches.ToList().ToDictionary(i => i.RoutingNumber ?? "", i => i.BranchName);
+
+                // Merges one group into a row named after the routing number's branch (or the
+                // routing number itself when no own branch has it), with the zone's branch name.
+                ItemEntityBankwiseBB afd<TKey>(IGrouping<TKey, ItemEntityBankwiseBB> grp)
+                {
+                    var first = grp.First();
+                    string name;
+                    return new ItemEntityBankwiseBB
+                    {
+                        Code = first.Code,
+                        ZoneCode = first.ZoneCode,
+                        ZoneName = ourbranchD[first.ZoneCode],
+                        NameStr = ourbranchDR.TryGetValue(first.Code ?? "", out name) ? name : first.Code,
+                        OriginDrItemTemp = grp.Sum(i => i.OriginDrItemTemp),
+                        OriginDrAmountTemp = grp.Sum(i => i.OriginDrAmountTemp),
+                        OriginCrItemTemp = grp.Sum(i => i.OriginCrItemTemp),
+                        OriginCrAmountTemp = grp.Sum(i => i.OriginCrAmountTemp),
+                        RecptDrItemTemp = grp.Sum(i => i.RecptDrItemTemp),
+                        RecptDrAmountTemp = grp.Sum(i => i.RecptDrAmountTemp),
+                        RecptCrItemTemp = grp.Sum(i => i.RecptCrItemTemp),
+                        RecptCrAmountTemp = grp.Sum(i => i.RecptCrAmountTemp),
+                    };
+                }
 
                 // Each group holds at most one origin row and one receipt row for the same branch
                 // and routing number. The groups are materialised before the projection, so afd

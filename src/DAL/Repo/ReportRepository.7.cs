@@ -1,6 +1,4 @@
 using EFT_Proj.DAL.EFTModel;
-using EFT_Proj.Infrastructure;
-using EFT_Proj.Models;
 
 using System;
 using System.Collections.Generic;
@@ -11,7 +9,6 @@ using System.Data.Common;
 using System.Data.SqlClient;
 using Newtonsoft.Json.Linq;
 using System.Collections;
-using EFT_Proj.Infrastructure.Common;
 using Newtonsoft.Json;
 
 using log4net;
@@ -86,8 +83,8 @@ namespace EFT_Proj.DAL.Repo {
                 edrBatch.edrBatch.ParentEdrIn == edrBatch.parent.EdrInId &&
                 edrBatch.edrBatch.SettlementDate >= settDate &&
                 edrBatch.edrBatch.SettlementDate < next &&
-                (edrBatch.edrBatch.ItemType == (int)ReturnReason.RETURNED ||
-                edrBatch.edrBatch.ItemType == (int)ReturnReason.REJECTED) &&
+                (edrBatch.edrBatch.ItemType == (int)Utilities.ItemType.OR ||
+                edrBatch.edrBatch.ItemType == (int)Utilities.ItemType.OCDR) &&
                 ((branch_id == 0 && edrBatch.edrBatch.BankCode == ownBank) ||
                 edrBatch.edrBatch.BranchIdFK == branch_id) &&
                 edrBatch.edrBatch.Status == status)

@@ -10,7 +10,6 @@ using System.Linq.Expressions;
 using System.Security.Cryptography;
 
 using Commlink.Security;
-using Commlink.Security.Core;
 using Commlink.Security.CustomTypes;
 using Commlink.Security.User;
 using EFT_Proj.DAL.EFTModel;

@@ -4,17 +4,13 @@ using System.Data.Entity;
 using System.Data.Entity.Validation;
 using System.Linq;
 using System.Web;
-using EFT_Proj.Controllers;
 using EFT_Proj.DAL.Entities;
 using EFT_Proj.DAL.EFTModel;
-using EFT_Proj.DAL.MiddleWare;
-using EFT_Proj.Models;
 using EFT_Proj.Utilities;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Transactions;
 using Allavo.Bacps.CbsMiddleware.CbsProviderProxy.Types.TALLATOR;
-using FluentDateTime;
 
 namespace EFT_Proj.DAL.Repo
 {

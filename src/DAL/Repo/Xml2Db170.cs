@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using EFT_Proj.DAL.Entities;
 using EFT_Proj.DAL.EFTModel;
-using EFT_Proj.Exceptions;
 using EFT_Proj.Utilities;
 
 namespace EFT_Proj.DAL.Repo
@@ -44,7 +43,7 @@ namespace EFT_Proj.DAL.Repo
         /// point, nothing from the file is saved. Returns the item errors followed by the per-item
         /// report.
         /// </summary>
-        public string InsertEFT(Entities.EFT eft, string fileName, string userName, long branchId, int currency, int session, bool allowDuplicateTrace = false)
+        public string InsertEFT(global::EFT eft, string fileName, string userName, long branchId, int currency, int session, bool allowDuplicateTrace = false)
         {
 
 
@@ -156,7 +155,7 @@ namespace EFT_Proj.DAL.Repo
         /// then dishonoured return, then contested dishonoured return, then plain inward return. An
         /// item matching none of these is skipped silently.
         /// </summary>
-        public string InsertReturnItems(Entities.EFT eft, string fileName, string userName, long branchId, int currency, int session, long userId, string ownBankName)
+        public string InsertReturnItems(global::EFT eft, string fileName, string userName, long branchId, int currency, int session, long userId, string ownBankName)
         {
             var ownBank = Settings.GetOwnBank();
             var branchList = DB.Branches.Where(o => o.Bank.BankCode == ownBank && o.Rowstate == 0).ToList();
