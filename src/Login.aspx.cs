@@ -79,6 +79,8 @@ namespace EFT_Proj
 
         protected void LoginUser_Authenticate(object sender, AuthenticateEventArgs e)
         {
+            // Mono still posts a disabled Login control back (logins stopped or branch limit), so it is refused here.
+            if (!LoginUser.Enabled) return;
             string userName = LoginUser.UserName;
             string password = LoginUser.Password;
 
