@@ -486,6 +486,12 @@ CREATE TABLE ClAspUserProfile (
   LoginAttempt tinyint NOT NULL,
   PRIMARY KEY (LoginId)
 );
+-- Password history of the login-policy stand-in (stubs/Commlink.Security): SHA-256 hashes.
+CREATE TABLE ClAspPasswordHistory (
+  LoginId nvarchar NOT NULL,
+  PasswordHash nvarchar NOT NULL,
+  ChangedOn datetime NOT NULL
+);
 CREATE TABLE UserEFT (
   UserID INTEGER PRIMARY KEY AUTOINCREMENT,
   Name nvarchar,

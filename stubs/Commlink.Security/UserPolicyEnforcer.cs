@@ -1,8 +1,9 @@
 // Stand-in for the maker's login-policy library (Commlink.Security): login lockout, password expiry,
 // password rules and history, a small working replacement written from this project's callers.
 // State lives in the ClAspUserProfile table (rows created on demand per user name) and in
-// ClAspPasswordHistory (SHA-256 hashes, created here if missing) of the database given to Configurator.Init.
+// ClAspPasswordHistory (SHA-256 hashes) of the database given to Configurator.Init (src/App_Data/eft.sql).
 using System;
+using System.Collections.Generic;
 using System.Data.Common;
 using System.Globalization;
 using System.Linq;
@@ -66,7 +67,6 @@ namespace Commlink.Security.User
                 {
                     using (var con = Open())
                     {
-                        EnsureHistory(con);
                         string hash = Hash(password);
                         using (var cmd = Cmd(con, "SELECT PasswordHash FROM ClAspPasswordHistory WHERE LoginId = @p0 ORDER BY rowid DESC LIMIT @p1", userName, n))
                         using (var r = cmd.ExecuteReader())
@@ -88,7 +88,6 @@ namespace Commlink.Security.User
             using (var con = Open())
             {
                 if (Load(con, userName) == null) Create(con, userName);
-                EnsureHistory(con);
                 var now = DateTime.Now;
                 Exec(con, "INSERT INTO ClAspPasswordHistory (LoginId, PasswordHash, ChangedOn) VALUES (@p0, @p1, @p2)", userName, Hash(password), now);
                 Exec(con, "UPDATE ClAspUserProfile SET PasswordLastSetOn = @p0, Status = @p1 WHERE LoginId = @p2", now, (int)UserProfileStatus.Active, userName);
@@ -128,28 +127,25 @@ namespace Commlink.Security.User
             }
         }
 
+        // Pattern letters: what each asks for and the test a character must pass.
+        static readonly Dictionary<char, Tuple<string, Func<char, bool>>> Criteria = new Dictionary<char, Tuple<string, Func<char, bool>>>
+        {
+            { 'U', Tuple.Create("an upper case letter", (Func<char, bool>)char.IsUpper) },
+            { 'L', Tuple.Create("a lower case letter", (Func<char, bool>)char.IsLower) },
+            { 'N', Tuple.Create("a number", (Func<char, bool>)char.IsDigit) },
+            { 'S', Tuple.Create("a special character", (Func<char, bool>)(c => !char.IsLetterOrDigit(c))) },
+        };
+
         static bool Meets(char criterion, string password)
         {
-            switch (char.ToUpperInvariant(criterion))
-            {
-                case 'U': return password.Any(char.IsUpper);
-                case 'L': return password.Any(char.IsLower);
-                case 'N': return password.Any(char.IsDigit);
-                case 'S': return password.Any(c => !char.IsLetterOrDigit(c));
-                default: return true;
-            }
+            Tuple<string, Func<char, bool>> c;
+            return !Criteria.TryGetValue(char.ToUpperInvariant(criterion), out c) || password.Any(c.Item2);
         }
 
         static string Describe(char criterion)
         {
-            switch (char.ToUpperInvariant(criterion))
-            {
-                case 'U': return "an upper case letter";
-                case 'L': return "a lower case letter";
-                case 'N': return "a number";
-                case 'S': return "a special character";
-                default: return criterion.ToString();
-            }
+            Tuple<string, Func<char, bool>> c;
+            return Criteria.TryGetValue(char.ToUpperInvariant(criterion), out c) ? c.Item1 : criterion.ToString();
         }
 
         static ResultBase Fail(ErrorCode code, string message)
@@ -190,11 +186,6 @@ namespace Commlink.Security.User
         static DateTime Date(object value)
         {
             return value is DateTime ? (DateTime)value : Convert.ToDateTime(value, CultureInfo.InvariantCulture);
-        }
-
-        static void EnsureHistory(DbConnection con)
-        {
-            Exec(con, "CREATE TABLE IF NOT EXISTS ClAspPasswordHistory (LoginId nvarchar NOT NULL, PasswordHash nvarchar NOT NULL, ChangedOn datetime NOT NULL)");
         }
 
         static DbConnection Open()
