@@ -272,9 +272,9 @@ namespace EFT_Proj.Utilities
         ActiveUser = Active,
         Inactive = 1,
         PendingActiveInsert = 10, // UserRepository writes 10, 11, 20, 21; >= PendingActiveInsert is pending
-        NewUserPending = PendingActiveInsert,
-        ResetUserPending = PendingActiveInsert, // ResetPasswordRequest writes 10
+        NewUserPending = PendingActiveInsert, // also a reset request (ResetPasswordRequest writes 10): approval sets a new password
         PendingInactiveInsert = 11,
+        ResetUserPending = PendingInactiveInsert, // UserApprove lists these four names, so together they cover 10, 11, 20, 21
         PendingActiveUpdate = 20,
         UpdatedAciveAllPending = PendingActiveUpdate, // approved as Active
         PendingInactiveUpdate = 21,

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -31,6 +33,19 @@ namespace EFT_Proj.Tests
             return Take(http.PostAsync(new Uri(new Uri(Root.TrimEnd('/') + Path), action), new FormUrlEncodedContent(form)).Result);
         }
 
+        // Posts back a command of a control, as its __doPostBack link does (e.g. a grid's "Select$0").
+        public Browser PostBack(string target, string argument, params string[] nameValues)
+        {
+            return Post(new[] { "__EVENTTARGET", target, "__EVENTARGUMENT", argument }.Concat(nameValues).ToArray());
+        }
+
+        // Selects the row of a grid whose cells hold the text, through the row's Select link.
+        public Browser SelectRow(string grid, string text)
+        {
+            var row = Html.Split(new[] { "<tr" }, StringSplitOptions.None).First(r => r.Contains(">" + text + "<"));
+            return PostBack(grid, Regex.Match(row, "Select\\$\\d+").Value);
+        }
+
         public Browser SignIn(string user, string password)
         {
             return Get("Login.aspx").Post("LoginUser$UserName", user, "LoginUser$Password", password, "LoginUser$LoginButton", "Log In");
@@ -41,6 +56,33 @@ namespace EFT_Proj.Tests
             Html = r.Content.ReadAsStringAsync().Result;
             Path = r.RequestMessage.RequestUri.AbsolutePath;
             return this;
+        }
+
+        static readonly string RepoRoot = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
+
+        // Runs SQL on the site's database (src/App_Data/eft.db) with sqlite3 and gives its output.
+        public static string Sql(string sql)
+        {
+            var p = Process.Start(new ProcessStartInfo("sqlite3", "src/App_Data/eft.db")
+                { WorkingDirectory = RepoRoot, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+            p.StandardInput.Write(sql);
+            p.StandardInput.Close();
+            var output = p.StandardOutput.ReadToEnd().Trim();
+            p.WaitForExit();
+            return output;
+        }
+
+        // The count-th message that the SMTP server of ./run.sh received for the address (maildir run/mail).
+        public static string Mail(string address, int count = 1)
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                var mails = Directory.GetFiles(System.IO.Path.Combine(RepoRoot, "run/mail/new")).OrderBy(File.GetLastWriteTimeUtc)
+                    .Select(File.ReadAllText).Where(m => m.Contains("X-RcptTo: " + address + "\n")).ToList();
+                if (mails.Count >= count) return mails[count - 1];
+                System.Threading.Thread.Sleep(200);
+            }
+            return null;
         }
 
         static string Attr(string tag, string name)

@@ -48,15 +48,17 @@ namespace EFT_Proj.Tests
         [Fact]
         public void PasswordChangeFollowsThePolicyAndReplacesTheOldPassword()
         {
-            var b = new Browser().SignIn("admin2", "admin234").Get("ChPass.aspx");
-            b.Post("ctl00$MainContent$TextBoxCurrent", "admin234", "ctl00$MainContent$TextBoxNew1", "nodigits", "ctl00$MainContent$TextBoxNew2", "nodigits", "ctl00$MainContent$ButtonChange", "Change");
+            var name = "cp" + System.DateTime.Now.Ticks.ToString().Substring(9);
+            var password = UserAdminTests.ApprovedUser(name);
+            var b = new Browser().SignIn(name, password).Get("ChPass.aspx");
+            b.Post("ctl00$MainContent$TextBoxCurrent", password, "ctl00$MainContent$TextBoxNew1", "nodigits", "ctl00$MainContent$TextBoxNew2", "nodigits", "ctl00$MainContent$ButtonChange", "Change");
             Assert.DoesNotContain("Password Change Successful", b.Html);
             Assert.Contains("number", b.Html.ToLower());
 
-            b.Post("ctl00$MainContent$TextBoxCurrent", "admin234", "ctl00$MainContent$TextBoxNew1", "secret42", "ctl00$MainContent$TextBoxNew2", "secret42", "ctl00$MainContent$ButtonChange", "Change");
+            b.Post("ctl00$MainContent$TextBoxCurrent", password, "ctl00$MainContent$TextBoxNew1", "secret42", "ctl00$MainContent$TextBoxNew2", "secret42", "ctl00$MainContent$ButtonChange", "Change");
             Assert.Contains("Password Change Successful", b.Html);
-            Assert.Equal("/Login.aspx", new Browser().SignIn("admin2", "admin234").Path);
-            Assert.Equal("/About170.aspx", new Browser().SignIn("admin2", "secret42").Path);
+            Assert.Equal("/Login.aspx", new Browser().SignIn(name, password).Path);
+            Assert.Equal("/About170.aspx", new Browser().SignIn(name, "secret42").Path);
         }
 
         [Fact]

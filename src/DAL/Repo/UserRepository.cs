@@ -152,9 +152,9 @@ namespace EFT_Proj.DAL.Repo
         public IEnumerable<UserEFT> SearchUser(string searchParam)
         {
             string own = Settings.GetOwnBank();
-            // searchParam is matched as given against lower-cased fields, so callers must pass it
-            // lower-case or mixed-case input finds nothing. Only users of the own bank in branches
-            // with Rowstate 0 are returned.
+            // searchParam is lower-cased like the fields it is matched against. Only users of the
+            // own bank in branches with Rowstate 0 are returned.
+            searchParam = searchParam.ToLower();
             var db = DB.UserEFTs.Where(u => (u.Name.ToLower().Contains(searchParam)
               || u.FullName.ToLower().Contains(searchParam)
               || u.EmployeeId.ToLower().Contains(searchParam))
