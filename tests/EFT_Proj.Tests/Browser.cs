@@ -25,12 +25,31 @@ namespace EFT_Proj.Tests
         // markup's rendered "name" attributes, e.g. LoginUser$UserName).
         public Browser Post(params string[] nameValues)
         {
+            return Send(new FormUrlEncodedContent(Form(nameValues)));
+        }
+
+        // Posts the form as multipart/form-data with the file in the file field.
+        public Browser Upload(string fileField, string file, params string[] nameValues)
+        {
+            var content = new MultipartFormDataContent();
+            foreach (var f in Form(nameValues)) content.Add(new StringContent(f.Value), f.Key);
+            content.Add(new ByteArrayContent(File.ReadAllBytes(file)), fileField, System.IO.Path.GetFileName(file));
+            return Send(content);
+        }
+
+        Dictionary<string, string> Form(string[] nameValues)
+        {
             var form = Regex.Matches(Html, "<input[^>]*type=\"hidden\"[^>]*>", RegexOptions.IgnoreCase).Cast<Match>()
                 .Select(m => new { n = Attr(m.Value, "name"), v = WebUtility.HtmlDecode(Attr(m.Value, "value")) })
                 .Where(f => f.n != null).ToDictionary(f => f.n, f => f.v ?? "");
             for (int i = 0; i < nameValues.Length; i += 2) form[nameValues[i]] = nameValues[i + 1];
+            return form;
+        }
+
+        Browser Send(HttpContent content)
+        {
             var action = WebUtility.HtmlDecode(Attr(Regex.Match(Html, "<form[^>]*>").Value, "action") ?? Path);
-            return Take(http.PostAsync(new Uri(new Uri(Root.TrimEnd('/') + Path), action), new FormUrlEncodedContent(form)).Result);
+            return Take(http.PostAsync(new Uri(new Uri(Root.TrimEnd('/') + Path), action), content).Result);
         }
 
         // Posts back a command of a control, as its __doPostBack link does (e.g. a grid's "Select$0").
