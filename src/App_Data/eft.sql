@@ -917,16 +917,17 @@ INSERT INTO EFTSetting (Name, Value) VALUES
  ('BranchOutRetTime', '23:59'),
  ('AdvicePrefix', 'ADV'),
  ('SignatureCardUrlFormat', 'http://localhost/sig/{0}.jpg');
--- GlAccountType: 1 outward credit, 2 inward debit, 4 DDI, 5 inward credit; CurrencyCode 0 BDT, 1 USD
+-- GlAccountType: 1 outward credit, 2 inward debit, 4 DDI, 5 inward credit; CurrencyCode 0 BDT, 1 USD; the numbers are
+-- internal accounts of the core-banking stand-in (stubs/CbsServer/accounts.txt)
 INSERT INTO GlAccount (RoutingNumber, GlAccountType, CurrencyCode, GlAccountNumber, CompanyId) VALUES
- ('999260001', 1, 0, '1001000000101', 'TBLHO'),
- ('999260001', 2, 0, '1001000000102', 'TBLHO'),
- ('999260001', 4, 0, '1001000000104', 'TBLHO'),
- ('999260001', 5, 0, '1001000000105', 'TBLHO'),
- ('999260001', 1, 1, '1001000000111', 'TBLHO'),
- ('999260014', 1, 0, '1001000000201', 'TBLMTJ'),
- ('999260014', 2, 0, '1001000000202', 'TBLMTJ'),
- ('999260014', 5, 0, '1001000000205', 'TBLMTJ');
+ ('999260001', 1, 0, 'BDT1400100010000', 'TBLHO'),
+ ('999260001', 2, 0, 'BDT1400200010000', 'TBLHO'),
+ ('999260001', 4, 0, 'BDT1400400010000', 'TBLHO'),
+ ('999260001', 5, 0, 'BDT1400500010000', 'TBLHO'),
+ ('999260001', 1, 1, 'USD1400100010000', 'TBLHO'),
+ ('999260014', 1, 0, 'BDT1400100010000', 'TBLMTJ'),
+ ('999260014', 2, 0, 'BDT1400200010000', 'TBLMTJ'),
+ ('999260014', 5, 0, 'BDT1400500010000', 'TBLMTJ');
 INSERT INTO CompanyInfo (CompanyId, CompanyName, CompanyDesc) VALUES
  ('TBLHO', 'Test Bank Ltd', 'Head office payments'),
  ('ACME01', 'Acme Garments Ltd', 'Salary');

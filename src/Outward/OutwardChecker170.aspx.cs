@@ -118,6 +118,14 @@ namespace EFT_Proj.Outward
             }
         }
 
+        // Sends an item of the locked batch back to the maker for remake.
+        protected void UpdateItem(object sender, EventArgs e)
+        {
+            var edrOutId = Convert.ToInt64(((HiddenField)((LinkButton)sender).Parent.FindControl("hdEdrOutId")).Value);
+            ShowMessage(true, "Item ID - " + edrOutId + ": " + batchRepo.UpdateEdrOutStatus(edrOutId, EDROutStatus.Remake));
+            LoadItems(getBatchIDFromLabel());
+        }
+
         protected void LockBatchForChecker(object sender, EventArgs e)
         {
             try
@@ -277,7 +285,7 @@ namespace EFT_Proj.Outward
                 var message = "";
                 var success = batchRepo.UnlockBatchOut(getBatchIDFromLabel(), out message);
                 if (success)
-                    Response.Redirect("OutwardChecker.aspx");
+                    Response.Redirect("OutwardChecker170.aspx");
                 ShowMessage(true, message);
             }
             catch (Exception ex)

@@ -290,8 +290,7 @@ namespace EFT_Proj.Outward
                 string error = "";
 
                 bool res = batchRepo.UnlockBatchOut(getBatchIDFromLabel(), out error);
-                // After a successful unlock, goes to OutwardChecker.aspx, not back to this page.
-                if (res) Response.Redirect("OutwardChecker.aspx");
+                if (res) Response.Redirect("OutwardCheckerOneToMany170.aspx");
                 else ShowMessage(true, error);
             }
             catch (Exception ex) { ShowMessage(true, ex.Message); }

@@ -75,11 +75,11 @@ namespace EFT_Proj.Utilities
         MakerPosted = 22, // OutwardChecker170: 22 = "already sent to CBS"
     }
 
-    // EdrOut.Status, 170 checker CBS posting; (int)CoreError + 1 must stay CheckerFullyApproved
+    // EdrOut.Status, 170 checker CBS posting
     public enum EdrEntryStatus
     {
         CoreError = 21,
-        CheckerFullyApproved = 22, // FinalizeCheckerBatch170 needs every item at CoreError + 1 after posting
+        CheckerFullyApproved = 22, // OutwardChecker170: 22 = "already sent to CBS"
     }
 
     public enum EdrStatus

@@ -40,7 +40,7 @@ namespace EFT_Proj.Tests
             b.Post(M + "txtName", name, M + "txtNameShort", "BR", M + "txtRouting", routing, M + "txtPriCode", "P1", M + "CheckBoxActive", "on", M + "btnAdd", "Add");
             Assert.Equal("Success", Label(b, "labelError"));
 
-            b.PostBack(M + "TxtSearch", "", M + "TxtSearch", name.ToLower()).SelectRow(M + "gvBranchList", name);
+            b.PostBack(M + "TxtSearch", "", M + "TxtSearch", name.ToLower()).SelectRow(name);
             Assert.Equal(name, Value(b, "txtName"));
             b.Post(M + "txtName", name + " East", M + "btnEdit", "Save");
             Assert.Equal("Success", Label(b, "labelError"));
@@ -86,7 +86,7 @@ namespace EFT_Proj.Tests
             b.Post(Concat(key, M + "txtAccNum", "1001500000010", M + "txtCompanyId", "AGR02", M + "btnAdd", "Add"));
             Assert.Equal("Gl Account already exists for the selected Branch, Currency and Tnx-Type!", Label(b, "labelError"));
 
-            b.Post(M + "DropDownListBranchSearch", "999150032", M + "DropDownListCurrencySearch", "3", M + "btnSearch", "Search").SelectRow(M + "gvGlAccountList", "1001500000009");
+            b.Post(M + "DropDownListBranchSearch", "999150032", M + "DropDownListCurrencySearch", "3", M + "btnSearch", "Search").SelectRow("1001500000009");
             b.Post(M + "txtAccNum", "1001500000011", M + "txtCompanyId", "AGR03", M + "btnEdit", "Save");
             Assert.Equal("Gl Account successfully updated.", Label(b, "labelError"));
             Assert.Contains(">1001500000011<", b.Html);
@@ -169,7 +169,7 @@ namespace EFT_Proj.Tests
             b.Post(M + "DropDownListBranch", "2", M + "TextBoxName", name, M + "TextBoxLimit", "5000", M + "TextBoxContact", "017", M + "TextBoxAddress", "Dhaka", M + "btnAddUser", "Save");
             Assert.Equal(name + " Customer created / updated.", Label(b, "labelError"));
 
-            b.Post(M + "DropDownListBranch", "2", M + "TextBoxFindName", name, M + "ButtonGetUser", "Find").SelectRow(M + "gridviewActive", name);
+            b.Post(M + "DropDownListBranch", "2", M + "TextBoxFindName", name, M + "ButtonGetUser", "Find").SelectRow(name);
             b.Post(M + "TextBoxLimit", "7500", M + "btnAddUser", "Save");
             b.Post(M + "DropDownListBranch", "2", M + "TextBoxFindName", name, M + "ButtonGetUser", "Find");
             Assert.Contains(">7500<", b.Html);

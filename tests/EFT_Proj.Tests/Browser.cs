@@ -59,10 +59,25 @@ namespace EFT_Proj.Tests
         }
 
         // Selects the row of a grid whose cells hold the text, through the row's Select link.
-        public Browser SelectRow(string grid, string text)
+        public Browser SelectRow(string text)
         {
-            var row = Html.Split(new[] { "<tr" }, StringSplitOptions.None).First(r => r.Contains(">" + text + "<"));
-            return PostBack(grid, Regex.Match(row, "Select\\$\\d+").Value);
+            return Click(">" + text + "<", "Select");
+        }
+
+        // Follows the postback link with the text in the first table row that holds rowText
+        // (a cell's text or, e.g., a hidden field's value="...").
+        public Browser Click(string rowText, string linkText)
+        {
+            var row = Html.Split(new[] { "<tr" }, StringSplitOptions.None).Skip(1).First(r => r.Contains(rowText));
+            var link = Regex.Match(row, "__doPostBack\\(&#39;([^&]*)&#39;,&#39;([^&]*)&#39;\\)[^>]*>" + Regex.Escape(linkText) + "<");
+            return PostBack(link.Groups[1].Value, link.Groups[2].Value);
+        }
+
+        // Calls a page method ([WebMethod]) of a page as its script does, with JSON arguments.
+        public string PageMethod(string page, string method, string json)
+        {
+            var r = http.PostAsync(page + "/" + method, new StringContent(json, System.Text.Encoding.UTF8, "application/json")).Result;
+            return r.Content.ReadAsStringAsync().Result;
         }
 
         public Browser SignIn(string user, string password)
@@ -79,6 +94,9 @@ namespace EFT_Proj.Tests
 
         static readonly string RepoRoot = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
 
+        // A file of the running site's working folder (run/, see run.sh).
+        public static string RunFile(string path) { return System.IO.Path.Combine(RepoRoot, "run", path); }
+
         // Runs SQL on the site's database (src/App_Data/eft.db) with sqlite3 and gives its output.
         public static string Sql(string sql)
         {
@@ -91,13 +109,14 @@ namespace EFT_Proj.Tests
             return output;
         }
 
-        // The count-th message that the SMTP server of ./run.sh received for the address (maildir run/mail).
-        public static string Mail(string address, int count = 1)
+        // The count-th message that the SMTP server of ./run.sh received for the address (maildir run/mail),
+        // or with a text, the first that holds it.
+        public static string Mail(string address, int count = 1, string text = "")
         {
             for (int i = 0; i < 100; i++)
             {
-                var mails = Directory.GetFiles(System.IO.Path.Combine(RepoRoot, "run/mail/new")).OrderBy(File.GetLastWriteTimeUtc)
-                    .Select(File.ReadAllText).Where(m => m.Contains("X-RcptTo: " + address + "\n")).ToList();
+                var mails = Directory.GetFiles(RunFile("mail/new")).OrderBy(File.GetLastWriteTimeUtc)
+                    .Select(File.ReadAllText).Where(m => m.Contains("X-RcptTo: " + address + "\n") && m.Contains(text)).ToList();
                 if (mails.Count >= count) return mails[count - 1];
                 System.Threading.Thread.Sleep(200);
             }

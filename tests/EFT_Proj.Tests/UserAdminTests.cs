@@ -29,13 +29,13 @@ namespace EFT_Proj.Tests
 
         static Browser Approve(string name)
         {
-            var b = new Browser().SignIn("admin2", "admin234").Get("Admin/UserApprove.aspx").SelectRow(M + "gridviewActive", name);
+            var b = new Browser().SignIn("admin2", "admin234").Get("Admin/UserApprove.aspx").SelectRow(name);
             return b.Post(M + "btnAddUser", "Approve");
         }
 
         static Browser FindAndSelect(Browser admin, string name)
         {
-            return admin.Get("Admin/User.aspx").Post(M + "txtNameSearch", name, M + "ButtonGetUser", "Find").SelectRow(M + "gridviewActive", name);
+            return admin.Get("Admin/User.aspx").Post(M + "txtNameSearch", name, M + "ButtonGetUser", "Find").SelectRow(name);
         }
 
         // A user of the role made and approved through the pages; gives the password mailed on approval.
@@ -58,7 +58,7 @@ namespace EFT_Proj.Tests
 
             admin.Post(M + "txtNameSearch", name, M + "ButtonGetUser", "Find");
             Assert.Contains(name + "@localhost", admin.Html);
-            admin.Get("Admin/UserApprove.aspx").SelectRow(M + "gridviewActive", name);
+            admin.Get("Admin/UserApprove.aspx").SelectRow(name);
             Assert.Equal("You cannot approve this user", Message(admin));
 
             Assert.Contains(name + " user creation / modification approved.", Message(Approve(name)));
@@ -153,7 +153,7 @@ namespace EFT_Proj.Tests
             Assert.Contains("checked", Regex.Match(admin.Html, "<input name=\"" + actionLog + "\"[^>]*>").Value);
             admin.Post(M + "ddlRole", roleId, box, "on", M + "btnAdd", "Save");
             Assert.Equal(role + " Role updated.", Message(admin));
-            admin.Get("Admin/PageManagement.aspx").SelectRow(M + "gvPageList", page)
+            admin.Get("Admin/PageManagement.aspx").SelectRow(page)
                 .Post(M + "txtName", page + " renamed", M + "btnEdit", "Save");
             Assert.Equal("Edit: Successful.", Message(admin));
 

@@ -399,7 +399,7 @@ namespace EFT_Proj.DAL.Repo
 
 
         /// <summary>
-        /// Posts each credit entry with status CoreError, or with the status one above it, to the
+        /// Posts each credit entry with status CoreError, or as the maker left it (MakerNew), to the
         /// core banking system as a transfer from the sender's account to the GL account for the
         /// batch currency. An item that succeeds moves to CheckerFullyApproved, so a second run
         /// skips it. An item that fails is set back to CoreError and can be retried. Batch status
@@ -423,10 +423,9 @@ namespace EFT_Proj.DAL.Repo
                     if (glAccount == null || string.IsNullOrEmpty(glAccount.GlAccountNumber))
                         throw new Exception("No GL Account found for CBS.");
 
-                    // The value one above CoreError is treated as "ready for CBS".
-                    // FinalizeCheckerBatch170 uses the same rule, so the order of the
-                    // EdrEntryStatus members must not change.
-                    int cbsOk = (int)EdrEntryStatus.CoreError + 1;
+                    // Items as the maker left them are "ready for CBS"; FinalizeCheckerBatch170
+                    // uses the same rule.
+                    int cbsOk = (int)EDROutStatus.MakerNew;
 
                     foreach (var item in items.Where(a => a.Status == (int)EdrEntryStatus.CoreError || a.Status == cbsOk))
                     {
@@ -549,9 +548,9 @@ namespace EFT_Proj.DAL.Repo
 
         /// <summary>
         /// Finishes a batch after ProcessCheckerBatch170. A batch with no entries is deleted and
-        /// reported as success. With CBS integration on, every entry must hold the "CBS ok" status,
-        /// otherwise nothing changes and false is returned. On success the batch becomes
-        /// ReadyToSend (30) and is unlocked.
+        /// reported as success; one with an item sent back goes to MakerRemake (11). With CBS
+        /// integration on, every credit entry must have been posted, otherwise nothing changes and
+        /// false is returned. On success the batch becomes ReadyToSend (30) and is unlocked.
         /// </summary>
         internal bool FinalizeCheckerBatch170(long batchid, long checkerId, string ownBankName, out string error)
         {
@@ -566,14 +565,21 @@ namespace EFT_Proj.DAL.Repo
                     return true; // This batch is deleted
                 }
                 var batch = GetBatchOutById(batchid);
+                if (items.Any(a => a.Status == (int)EDROutStatus.MakerRemake)) // goto maker remake
+                {
+                    batch.Status = (int)BatchOutStatus.MakerRemake;
+                    batch.Locked = false;
+                    error += BatchOutStatus.MakerRemake.ToString();
+                    this.SaveAll();
+                    return true;
+                }
 
                 #region Do CBS Integration if Applicable
                 if (Settings.NeedCBSIntegrationOutward)
                 {
-                    int cbsOk = (int)EdrEntryStatus.CoreError+1;
-                    // Any item in another status blocks the batch, including CoreError,
-                    // CheckerFullyApproved and rejected items.
-                    if (items.Any(a => a.Status != cbsOk))
+                    int cbsOk = (int)EDROutStatus.MakerNew;
+                    // A credit item that ProcessCheckerBatch170 has not yet posted blocks the batch.
+                    if (items.Any(a => a.AmountCr > 0 && (a.Status == cbsOk || a.Status == (int)EdrEntryStatus.CoreError)))
                     {
                         error = "There are still items with CBS Error/ CBS process pending.";
                         return false;
