@@ -42,6 +42,7 @@ ln -sfn ../run/files "$SRC/Files"
 
 dotnet build "$SRC/EFT_Proj.csproj" -nologo -v q
 dotnet build "$ROOT/stubs/CbsServer" -nologo -v q -o "$RUN/cbs/bin"
+dotnet build "$ROOT/stubs/ClearingHouse" -nologo -v q -o "$RUN/clearinghouse"
 
 if [ ! -f "$DB" ]; then
   rm -f "$RUN/eft.db.new"

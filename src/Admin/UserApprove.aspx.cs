@@ -196,7 +196,10 @@ namespace EFT_Proj.Admin
             //If user Created, generate password and set otherwise let be
             if (statusCode == (int)UserStatus.NewUserPending)
             {
-                tempPassword = Membership.GeneratePassword(15, 3);
+                // Unlike .NET's, Mono's GeneratePassword may give '<' or '&', which sign-in's request
+                // validation refuses and the HTML mail garbles.
+                do tempPassword = Membership.GeneratePassword(15, 3);
+                while (tempPassword.IndexOfAny(new[] { '<', '&' }) >= 0);
                 isOperationDone = userRepository.UpdateStatusAndPassword(user, status,
                             new SHA256Managed().ComputeHash(Encoding.ASCII.GetBytes(tempPassword)));
             }

@@ -342,7 +342,8 @@ namespace EFT_Proj.Builder
             string payrollText = "";
             try
             {
-                System.IO.StringWriter stringWriter = new System.IO.StringWriter(new StringBuilder());
+                // Lines end in "\r\n" on every platform, so the wrapper patterns below match.
+                System.IO.StringWriter stringWriter = new System.IO.StringWriter(new StringBuilder()) { NewLine = "\r\n" };
 
                 XmlTextWriterFull xmlWriter = new XmlTextWriterFull(stringWriter);
                 xmlWriter.Formatting = System.Xml.Formatting.Indented;

@@ -136,7 +136,7 @@ namespace EFT_Proj.Outward
 
         private void LoadFileCount()
         {
-            lbXmlCount.Text = Directory.GetFiles(pathOutward, "eft*.xml").Length + " Outward EFT Files";
+            lbXmlCount.Text = Directory.GetFiles(pathOutward, "EFT*.xml").Length + " Outward EFT Files";
         }
         protected void btnRefresh_Click(object sender, EventArgs e)
         {
@@ -197,13 +197,13 @@ namespace EFT_Proj.Outward
                 return;
             }
 
-            string[] allfiles = Directory.GetFiles(pathOutward, "eft*.xml");
+            string[] allfiles = Directory.GetFiles(pathOutward, "EFT*.xml");
             int ctr = 0;
             bool anyError = false;
             string arrError = "";
             foreach (var file in allfiles)
             {
-                string filename = file.Substring(file.LastIndexOf(@"\") + 1);
+                string filename = Path.GetFileName(file);
                 var success = UploadFile(filename, out string error);
                 if (!success)
                 {

@@ -206,7 +206,7 @@ namespace EFT_Proj.Outward
                         Directory.CreateDirectory(retCompleteFolderPath);
                     try
                     {
-                        var name = file.Substring(file.LastIndexOf('\\') + 1);
+                        var name = System.IO.Path.GetFileName(file);
                         // If the move fails, the exception propagates and ends the loop. The
                         // remaining return files stay where they are until the next run.
                         System.IO.File.Move(file, System.IO.Path.Combine(retCompleteFolderPath, name));
