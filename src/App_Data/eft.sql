@@ -692,6 +692,7 @@ INSERT INTO PagesInRole (RoleID, PageID) VALUES
  (1, 26),
  (2, 26),
  (1, 27),
+ (3, 27),
  (1, 28),
  (2, 28),
  (3, 28),

@@ -326,9 +326,12 @@ namespace EFT_Proj.Inward
 									bool isItemInward = edrItem.AmountDr > 0;
 									EdrInCBSInfo edrInCBSInfo = _inTrxRepo.GetEdrInCBSInfoById(edrInId);
 									// An FT number already stored means the posting went through
-									// before, so a second Accept does not post twice.
+									// before (the maker's bulk accept posts), so Accept honours the
+									// item without posting twice.
 									if (edrInCBSInfo != null && !string.IsNullOrEmpty(edrInCBSInfo.FtNo)) {
-										ShowMessage(true, "CBS transaction already done.");
+										_inTrxRepo.UpdateEdrStatus(edrInId, EFTInStatus.InwardCheckerAccepted);
+										_inTrxRepo.AddLog(edrInId + ": Honored", ActionType.Inward_Check, UserName);
+										ShowMessage(true, "Item is accepted. FT: " + edrInCBSInfo.FtNo);
 										return;
 									}
 

@@ -285,10 +285,11 @@ namespace EFT_Proj.Inward
                         pathOutReturn + filename, txrepo);
 
                 string param = "";
-                // The upload result is ignored here. The success message appears even when the
-                // move or the FTP transfer failed, and only exceptions from building the file
-                // report an error.
-                UploadFile(filename, out param);
+                // The success message appears even when the move or the FTP transfer failed, and
+                // only exceptions from building the file report an error. A return that was sent
+                // is marked sent, with its original item.
+                if (UploadFile(filename, out param))
+                    txrepo.UpdateEdrInReturnStatus(returnEdrId, EFTInStatus.ReturnXmlFileSent);
 
                 ShowMessage(true, "Successfully Created and Sent: " + filename);
                 return true;

@@ -476,7 +476,7 @@ namespace EFT_Proj.DAL.Repo
                 TransactionCode = int.Parse(item.EDR.TransactionCode),
                 SettlementDate = batchIn.SettlementDate,
                 CreationDate = DateTime.Now,
-                Status = 51,
+                Status = (int)EFTInStatus.NewItem,
                 BatchIn = batchIn,
                 ItemType = 10
             };

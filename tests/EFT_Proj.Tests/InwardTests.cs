@@ -1,0 +1,158 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace EFT_Proj.Tests
+{
+    // Inward items: files from the clearing house loaded, checked by maker and checker, posted to
+    // the core-banking stand-in, returned, and the returns, NOCs and dishonours of our items.
+    public class InwardTests
+    {
+        const string M = "ctl00$MainContent$";
+        static readonly string Today = DateTime.Now.ToString("dd/MM/yyyy");
+
+        static string Message(Browser b) { return Regex.Match(b.Html, "id=\"(ctl00_MainContent_)?labelError\"[^>]*>([^<]*)<").Groups[2].Value; }
+
+        internal static string Trace() { return "99726003" + DateTime.Now.Ticks.ToString().Substring(11); }
+
+        // A BEFTN file from Other Bank (997) whose items credit (22) or debit (27) accounts of the Motijheel branch (999260014).
+        internal static string InwardFile(string trace, string account, string receiver, string paisa, string code = "22", string adr = "<AddendaTypeCode>05</AddendaTypeCode><PaymentInfo>Invoice 77</PaymentInfo>")
+        {
+            var d = DateTime.Now.ToString("yyMMdd");
+            return "<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n<EFT>\r\n<FHR><PriorityCode>01</PriorityCode><ImmediateDestination>999260001</ImmediateDestination><ImmediateOrigin>998260002</ImmediateOrigin>" +
+                "<CreationDate>" + d + "</CreationDate><CreationTime>0900</CreationTime><FileIdModifier>A</FileIdModifier><FormatCode>1</FormatCode><Currency>BDT</Currency><Session>1</Session></FHR>\r\n" +
+                "<BHR><ServiceClassCode>" + (code == "27" ? "225" : "220") + "</ServiceClassCode><CompanyName>Other Co</CompanyName><CompanyId>OTH01</CompanyId><SECC>CCD</SECC><CompanyEntryDesc>SALARY</CompanyEntryDesc>" +
+                "<EffectiveEntryDate>" + d + "</EffectiveEntryDate><SettlementJDate>" + DateTime.Now.DayOfYear + "</SettlementJDate><OrigStatusCode>1</OrigStatusCode><OrigBank>99726000</OrigBank><BatchNumber>0000001</BatchNumber></BHR>\r\n" +
+                "<EDR><TransactionCode>" + code + "</TransactionCode><ReceivingBank>99926001</ReceivingBank><CheckDigit>4</CheckDigit><DFIAccountNum>" + account + "</DFIAccountNum><Amount>" + paisa + "</Amount>" +
+                "<IdNumber>X1</IdNumber><ReceiverName>" + receiver + "</ReceiverName><ADRIndicator>1</ADRIndicator><TraceNumber>" + trace + "</TraceNumber></EDR>\r\n" +
+                "<ADR>" + adr + "<AddendaSeqNum>0001</AddendaSeqNum><EntryDetailSeqNum>" + trace + "</EntryDetailSeqNum></ADR>\r\n" +
+                "<BCR><ServiceClassCode>220</ServiceClassCode><EntryAddendaCount>000002</EntryAddendaCount><EntryHash>0099926001</EntryHash><OriginBank>997260003</OriginBank><BatchNumber>0000001</BatchNumber></BCR>\r\n" +
+                "<FCR><BatchCount>000001</BatchCount></FCR>\r\n</EFT>\r\n";
+        }
+
+        // Places the file in the inward folder (appSetting InwardPath = run/files/Inward) and loads it on Inward/Download170.
+        internal static Browser Load(string folder, string page, string name, string xml)
+        {
+            File.WriteAllText(Browser.RunFile("files/" + folder + "/" + name), xml);
+            return new Browser().SignIn("admin", "admin123").Get(page).Post(M + "TextBoxFileCount", "50", M + "ButtonNewFile", "Show").Post(M + "ButtonParseFiles", "Load");
+        }
+
+        // An inward credit of 750.25 to Karim Enterprise (0001001000002), loaded from its own file; gives its EdrInId.
+        internal static string LoadedCredit(string trace)
+        {
+            Load("Inward", "Inward/Download170.aspx", trace + ".xml", InwardFile(trace, "0001001000002", "Karim Enterprise", "000000075025"));
+            return Browser.Sql("SELECT EdrInId FROM EdrIn WHERE TraceNumber = '" + trace + "';");
+        }
+
+        static string Status(string edrInId) { return Browser.Sql("SELECT Status FROM EdrIn WHERE EdrInId = " + edrInId + ";"); }
+
+        [Fact]
+        public void InwardFileIsLoadedForItsBranchOnceAndABadFileIsLoggedAsAParsingError()
+        {
+            var trace = Trace();
+            var b = Load("Inward", "Inward/Download170.aspx", trace + ".xml", InwardFile(trace, "0001001000002", "Karim Enterprise", "000000075025"));
+            Assert.Contains("Br: Motijheel TN: " + trace, b.Html);
+            Assert.Equal("0|750.25|2", Browser.Sql("SELECT Status, AmountCr, BranchIdFK FROM EdrIn WHERE TraceNumber = '" + trace + "';"));
+            Assert.True(File.Exists(Browser.RunFile("files/Inward/Complete/" + trace + ".xml")));
+
+            b = Load("Inward", "Inward/Download170.aspx", trace + ".xml", InwardFile(trace, "0001001000002", "Karim Enterprise", "000000075025"));
+            Assert.Contains("File Already Parsed.", b.Html);
+            Assert.Equal("1", Browser.Sql("SELECT COUNT(*) FROM EdrIn WHERE TraceNumber = '" + trace + "';"));
+
+            var errors = int.Parse(Browser.Sql("SELECT COUNT(*) FROM ActionLog WHERE Type = 101 AND Details LIKE 'Parsing Error%';"));
+            b = Load("Inward", "Inward/Download170.aspx", "bad" + trace + ".xml", "<EFT><FHR></EFT>");
+            Assert.Contains("Parsing Error", b.Html);
+            Assert.Equal(errors + 1, int.Parse(Browser.Sql("SELECT COUNT(*) FROM ActionLog WHERE Type = 101 AND Details LIKE 'Parsing Error%';")));
+        }
+
+        [Fact]
+        public void CreditAcceptedByMakerIsHonouredByCheckerPostedOnceAndMailed()
+        {
+            var id = LoadedCredit(Trace());
+            var before = OutwardTests.Balance("0001001000002");
+            var m = new Browser().SignIn("maker1", "maker123").Get("Inward/CheckItemProcess170.aspx?edrId=" + id).Post("Accept", "Accept");
+            Assert.Equal("Item is accepted.", Message(m));
+            Assert.Equal("51", Status(id));
+
+            var c = new Browser().SignIn("checker1", "checker123").Get("Inward/CheckItemProcessFinal170.aspx?edrId=" + id).Post("Accept", "Accept");
+            var ft = Regex.Match(Message(c), "Item is accepted. FT: (\\w+)").Groups[1].Value;
+            Assert.NotEqual("", ft);
+            c.Post("Accept", "Accept");
+            Assert.Equal("Item already Accepted.", Message(c));
+            Assert.Equal("20|" + ft, Browser.Sql("SELECT e.Status, c.FtNo FROM EdrIn e JOIN EdrInCBSInfo c ON c.EdrInId = e.EdrInId WHERE e.EdrInId = " + id + ";"));
+            Assert.Equal(before + 750.25m, OutwardTests.Balance("0001001000002"));
+            Assert.NotNull(Browser.Mail("karim@example.com", text: ft));
+        }
+
+        [Fact]
+        public void MakersBulkAcceptPostsTheCreditsAndTheCheckerHonoursWithoutPostingAgain()
+        {
+            var id = LoadedCredit(Trace());
+            var before = OutwardTests.Balance("0001001000002");
+            string[] list = { M + "tbsettDate", Today, M + "ddTransactionType", "2", M + "ddlSession", "-1", M + "selectItems", "RadioButton1" };
+            var m = new Browser().SignIn("maker1", "maker123").Get("Inward/CheckItem170.aspx").Post(list.Concat(new[] { M + "ButtonTxList", "Show" }).ToArray());
+            var box = Regex.Match(m.Html.Split(new[] { "<tr" }, StringSplitOptions.None).First(r => r.Contains("creditMultiCheckerHidden\" value=\"" + id + "\"")), "name=\"([^\"]*creditMultiChecker)\"").Groups[1].Value;
+            m.Post(list.Take(6).Concat(new[] { M + "selectItems", "RadioButton2", box, "on", M + "CreditBulkHonor", "Accept" }).ToArray()); // the listed page selects none
+            Assert.StartsWith("CBS ::: 1 item(s) succeed", Message(m));
+            Assert.Equal("51", Status(id));
+            Assert.Equal(before + 750.25m, OutwardTests.Balance("0001001000002"));
+
+            var c = new Browser().SignIn("checker1", "checker123").Get("Inward/CheckItemProcessFinal170.aspx?edrId=" + id).Post("Accept", "Accept");
+            Assert.StartsWith("Item is accepted. FT: ", Message(c));
+            Assert.Equal("20", Status(id));
+            Assert.Equal(before + 750.25m, OutwardTests.Balance("0001001000002"));
+        }
+
+        [Fact]
+        public void CheckersBulkHonourPostsTheMakersAcceptedCreditsWithASummary()
+        {
+            var id = LoadedCredit(Trace());
+            new Browser().SignIn("maker1", "maker123").Get("Inward/CheckItemProcess170.aspx?edrId=" + id).Post("Accept", "Accept");
+            var before = OutwardTests.Balance("0001001000002");
+            string[] list = { M + "tbsettDate", Today, M + "ddTransactionType", "2", M + "ddlSession", "-1", M + "selectItems", "RadioButton1" };
+            var c = new Browser().SignIn("checker1", "checker123").Get("Inward/CheckItemFinal170.aspx").Post(list.Concat(new[] { M + "ButtonTxList", "Show" }).ToArray());
+            var box = Regex.Match(c.Html.Split(new[] { "<tr" }, StringSplitOptions.None).First(r => r.Contains("creditMultiCheckerHidden\" value=\"" + id + "\"")), "name=\"([^\"]*creditMultiChecker)\"").Groups[1].Value;
+            c.Post(list.Take(6).Concat(new[] { M + "selectItems", "RadioButton2", box, "on", M + "CreditBulkHonor", "Honour" }).ToArray());
+            Assert.StartsWith("CBS ::: 1 item(s) succeed", Message(c));
+            Assert.Equal("20", Status(id));
+            Assert.Equal(before + 750.25m, OutwardTests.Balance("0001001000002"));
+        }
+
+        [Fact]
+        public void ItemIsFoundByItsTraceNumber()
+        {
+            var trace = Trace();
+            var id = LoadedCredit(trace);
+            var b = new Browser().SignIn("maker1", "maker123").Get("Inward/CheckSingleItem.aspx").Post(M + "textTraceNo", trace, M + "textSettlementDate", Today, M + "buttonSearch", "Search");
+            Assert.Contains("CheckItemProcess170.aspx?edrId=" + id, b.Html);
+        }
+
+        [Fact]
+        public void ReturnNeedsItsReasonAndEndsInAReturnFileOnTheFtpServer()
+        {
+            var trace = Trace();
+            var id = LoadedCredit(trace);
+            var m = new Browser().SignIn("maker1", "maker123").Get("Inward/CheckItemProcess170.aspx?edrId=" + id).Post("Return", "Return");
+            Assert.Equal("Please select a reason.", Message(m));
+            m.PostBack("comboRejectReasons", "", "comboRejectReasons", "R14").Post("comboRejectReasons", "R14", "Return", "Return");
+            Assert.Equal("Date of Death Required", Message(m));
+            m.Post("comboRejectReasons", "R03", "Return", "Return");
+            Assert.Equal("14|R03", Browser.Sql("SELECT Status, MakerReturnReason FROM EdrIn WHERE EdrInId = " + id + ";"));
+
+            new Browser().SignIn("checker1", "checker123").Get("Inward/CheckItemProcessFinal170.aspx?edrId=" + id).Post("comboRejectReasons", "R03", "Return", "Return");
+            Assert.Equal("25", Status(id));
+
+            var r = new Browser().SignIn("checker1", "checker123").Get("Inward/ReturnItemFinal.aspx").Post(M + "tbsettDate", Today, M + "ButtonTxList", "Show");
+            r.Click("hdEdrInId\" value=\"" + id + "\"", "Generate and send");
+            var file = Browser.Sql("SELECT FilenameItem FROM EdrIn WHERE ParentEdrIn = " + id + ";");
+            Assert.Equal("Successfully Created and Sent: " + file, Message(r));
+            Assert.Equal("28|28", Browser.Sql("SELECT e.Status, p.Status FROM EdrIn e JOIN EdrIn p ON p.EdrInId = e.ParentEdrIn WHERE p.EdrInId = " + id + ";"));
+            var xml = File.ReadAllText(Browser.RunFile("ftp/outret/" + file));
+            Assert.Contains("<ReturnReason>R03</ReturnReason>", xml);
+            Assert.Contains("<OriginalTraceNumber>" + trace + "</OriginalTraceNumber>", xml);
+            Assert.Contains("<TransactionCode>21</TransactionCode>", xml);
+        }
+    }
+}
