@@ -57,7 +57,7 @@
                     <p>
                         <asp:Button ID="Accept" runat="server" Text="Accept" OnClick="ProcessEdrItem" />
                         <asp:Button ID="Return" runat="server" Text="Return" OnClick="ProcessEdrItem" />
-                        <asp:Button ID="ButtonSendNOC" runat="server" Text="Send NOC" />
+                        <asp:Button ID="ButtonSendNOC" runat="server" Text="Send NOC" OnClientClick="window.open('/Inward/NoCProcess170.aspx?roleType=0&amp;edrId=' + document.getElementById('cheque_id').value); return false;" />
                     </p>
                 </ContentTemplate>
             </asp:UpdatePanel>

@@ -54,7 +54,7 @@
                         <p>
                             <asp:Button ID="Accept" runat="server" Text="Accept" OnClick="ProcessEdrItem" />
                             <asp:Button ID="Return" runat="server" Text="Return" OnClick="ProcessEdrItem" />
-                            <asp:Button ID="ButtonSendNOC" runat="server" Text="Send NOC" />
+                            <asp:Button ID="ButtonSendNOC" runat="server" Text="Send NOC" OnClientClick="window.open('/Inward/NoCProcess170.aspx?roleType=1&amp;edrId=' + document.getElementById('cheque_id').value); return false;" />
                         </p>
                     </div>
                 </ContentTemplate>

@@ -46,6 +46,15 @@ namespace EFT_Proj.Tests
             return Browser.Sql("SELECT EdrInId FROM EdrIn WHERE TraceNumber = '" + trace + "';");
         }
 
+        // The name of the item's check box in the paged list, turning the pages until it shows.
+        static string CheckBoxOf(Browser b, string edrInId, string[] list)
+        {
+            for (int page = 2; page < 50 && !b.Html.Contains("creditMultiCheckerHidden\" value=\"" + edrInId + "\""); page++)
+                b.PostBack(M + "gridviewTxList", "Page$" + page, list);
+            var row = b.Html.Split(new[] { "<tr" }, StringSplitOptions.None).First(r => r.Contains("creditMultiCheckerHidden\" value=\"" + edrInId + "\""));
+            return Regex.Match(row, "name=\"([^\"]*creditMultiChecker)\"").Groups[1].Value;
+        }
+
         static string Status(string edrInId) { return Browser.Sql("SELECT Status FROM EdrIn WHERE EdrInId = " + edrInId + ";"); }
 
         [Fact]
@@ -93,7 +102,7 @@ namespace EFT_Proj.Tests
             var before = OutwardTests.Balance("0001001000002");
             string[] list = { M + "tbsettDate", Today, M + "ddTransactionType", "2", M + "ddlSession", "-1", M + "selectItems", "RadioButton1" };
             var m = new Browser().SignIn("maker1", "maker123").Get("Inward/CheckItem170.aspx").Post(list.Concat(new[] { M + "ButtonTxList", "Show" }).ToArray());
-            var box = Regex.Match(m.Html.Split(new[] { "<tr" }, StringSplitOptions.None).First(r => r.Contains("creditMultiCheckerHidden\" value=\"" + id + "\"")), "name=\"([^\"]*creditMultiChecker)\"").Groups[1].Value;
+            var box = CheckBoxOf(m, id, list);
             m.Post(list.Take(6).Concat(new[] { M + "selectItems", "RadioButton2", box, "on", M + "CreditBulkHonor", "Accept" }).ToArray()); // the listed page selects none
             Assert.StartsWith("CBS ::: 1 item(s) succeed", Message(m));
             Assert.Equal("51", Status(id));
@@ -113,7 +122,7 @@ namespace EFT_Proj.Tests
             var before = OutwardTests.Balance("0001001000002");
             string[] list = { M + "tbsettDate", Today, M + "ddTransactionType", "2", M + "ddlSession", "-1", M + "selectItems", "RadioButton1" };
             var c = new Browser().SignIn("checker1", "checker123").Get("Inward/CheckItemFinal170.aspx").Post(list.Concat(new[] { M + "ButtonTxList", "Show" }).ToArray());
-            var box = Regex.Match(c.Html.Split(new[] { "<tr" }, StringSplitOptions.None).First(r => r.Contains("creditMultiCheckerHidden\" value=\"" + id + "\"")), "name=\"([^\"]*creditMultiChecker)\"").Groups[1].Value;
+            var box = CheckBoxOf(c, id, list);
             c.Post(list.Take(6).Concat(new[] { M + "selectItems", "RadioButton2", box, "on", M + "CreditBulkHonor", "Honour" }).ToArray());
             Assert.StartsWith("CBS ::: 1 item(s) succeed", Message(c));
             Assert.Equal("20", Status(id));
@@ -153,6 +162,110 @@ namespace EFT_Proj.Tests
             Assert.Contains("<ReturnReason>R03</ReturnReason>", xml);
             Assert.Contains("<OriginalTraceNumber>" + trace + "</OriginalTraceNumber>", xml);
             Assert.Contains("<TransactionCode>21</TransactionCode>", xml);
+        }
+
+        // A return (code 21 for a credit, 26 for a debit) from Other Bank of our outward item with the trace.
+        static string ReturnOf(string originalTrace, string code)
+        {
+            return InwardFile(Trace(), "5551112", "Api Receiver", "000000032150", code,
+                "<AddendaTypeCode>99</AddendaTypeCode><ReturnReason>R03</ReturnReason><OriginalTraceNumber>" + originalTrace + "</OriginalTraceNumber><AddendaInformation>No account</AddendaInformation>")
+                .Replace("<ReceivingBank>99926001</ReceivingBank><CheckDigit>4</CheckDigit>", "<ReceivingBank>99926000</ReceivingBank><CheckDigit>1</CheckDigit>");
+        }
+
+        // An outward item of the head office made ready to send through the Web API, with sender and receiver mail addresses.
+        static string OutwardItem(string side, string code)
+        {
+            var json = "{\"isVal\":\"false\",\"currency\":\"BDT\",\"appType\":\"CCD\",\"serClass\":\"" + side + "\",\"comId\":\"ACME01\",\"comName\":\"Acme\",\"batDesc\":\"SALARY\",\"discData\":\"DEC\"," +
+                "\"makerUsrName\":\"maker1\",\"makerPass\":\"maker123\",\"checkerUsrName\":\"checker1\",\"checkerPass\":\"checker123\",\"outItems\":[{\"senderAcc\":\"0001001000001\",\"senderName\":\"Rahim Traders\"," +
+                "\"paymentInfo\":\"Dec salary\",\"senderEmail\":\"originator@localhost\",\"rcvBranchCode\":\"997260016\",\"transCode\":\"" + code + "\",\"rcvAccNum\":\"5551112\",\"amount\":\"321.50\",\"rcvId\":\"A1\"," +
+                "\"rcvName\":\"Api Receiver\",\"recEmail\":\"payer@localhost\",\"ftNo\":\"FTAPI0001\"}]}";
+            var batch = Regex.Match(new Browser().PageMethod("api/EdrOut", "CreateItems", json), "\"BatchId\":(\\d+)").Groups[1].Value;
+            return Browser.Sql("SELECT TraceNumber FROM EdrOut WHERE BatchOutIdFK = " + batch + ";");
+        }
+
+        [Fact]
+        public void ReturnOfOurDebitIsStoredUnderItsOriginalAndItsOriginatorMailed()
+        {
+            var original = OutwardItem("Debit", "27");
+            var b = Load("InwardReturn", "Inward/DownloadReturns170.aspx", "R" + original + ".xml", ReturnOf(original, "26"));
+            Assert.Contains("Parent Trace No: " + original, b.Html);
+            Assert.Equal("1|0|R03", Browser.Sql("SELECT r.ItemType, r.Status, r.ReturnReason FROM EdrOut r JOIN EdrOut o ON o.EdrOutId = r.ParentEdrOut WHERE o.TraceNumber = '" + original + "';"));
+            Assert.NotNull(Browser.Mail("originator@localhost", text: "returned"));
+        }
+
+        [Fact]
+        public void ReturnedCreditRefundsItsOriginatorOnceAndItsDishonourIsSentAsAFile()
+        {
+            var original = OutwardItem("Credit", "22");
+            Load("InwardReturn", "Inward/DownloadReturns170.aspx", "R" + original + ".xml", ReturnOf(original, "21"));
+            var id = Browser.Sql("SELECT r.EdrOutId FROM EdrOut r JOIN EdrOut o ON o.EdrOutId = r.ParentEdrOut WHERE o.TraceNumber = '" + original + "';");
+            var before = OutwardTests.Balance("0001001000001");
+            var b = new Browser().SignIn("admin", "admin123").Get("Inward/CheckIRItemProcess170.aspx?edrId=" + id).Post("ProcessCBS", "Refund");
+            Assert.Equal("CBS Transaction Success.", Message(b));
+            Assert.Equal(before + 321.50m, OutwardTests.Balance("0001001000001"));
+            b.Get("Inward/CheckIRItemProcess170.aspx?edrId=" + id);
+            Assert.DoesNotContain("name=\"ProcessCBS\"", b.Html);
+
+            b.Post("comboRejectReasons", "R61", "tbAdviceNo", "", "Return", "Dishonour");
+            Assert.Equal("Invalid Advice No.", Message(b));
+            b.Post("comboRejectReasons", "R61", "tbAdviceNo", "1", "Return", "Dishonour");
+            Assert.Equal("4|R61", Browser.Sql("SELECT Status, MakerReturnReason FROM EdrOut WHERE EdrOutId = " + id + ";"));
+
+            b.Get("Inward/CheckIRItem170.aspx").Post(M + "tbsettDate", Today, M + "ButtonTxList", "Show").Click("hdEdrOutId\" value=\"" + id + "\"", "Generate and send");
+            var file = Browser.Sql("SELECT FileNameItem FROM EdrOut WHERE ParentEdrOut = " + id + ";");
+            Assert.Equal("Successfully Created and Sent: " + file, Message(b));
+            Assert.Contains("R61", File.ReadAllText(Browser.RunFile("ftp/outret/" + file)));
+        }
+
+        [Fact]
+        public void NotificationOfChangeIsRaisedOncePerItemAndSentAsAFile()
+        {
+            var id = LoadedCredit(Trace());
+            var m = new Browser().SignIn("maker1", "maker123").Get("Inward/NoCProcess170.aspx?roleType=0&edrId=" + id);
+            m.Post("comboNoC", "C01", "textCorrectedData", "0001001000009", "SendNoC", "Send");
+            Assert.Equal("NOC is generated successfully.", Message(m));
+            m.Post("comboNoC", "C01", "textCorrectedData", "0001001000009", "SendNoC", "Send");
+            Assert.Contains("NoC creation failed<br>NOC is already generated.", m.Html);
+            var noc = Browser.Sql("SELECT EdrInId FROM EdrIn WHERE ParentEdrIn = " + id + " AND ItemType = 31;");
+
+            m.Get("Inward/NOC.aspx").Post(M + "tbsettDate", Today, M + "ButtonTxList", "Show").Click("nocEdrInId\" value=\"" + noc + "\"", "Generate and send");
+            var file = Browser.Sql("SELECT FilenameItem FROM EdrIn WHERE EdrInId = " + noc + ";");
+            Assert.Equal("Successfully Created and Sent: " + file, Message(m));
+            var xml = File.ReadAllText(Browser.RunFile("ftp/outret/" + file));
+            Assert.Contains("C01", xml);
+            Assert.Contains("0001001000009", xml);
+        }
+
+        [Fact]
+        public void BranchPrintsItsInwardPackAndThePrintShowsInTheActivity()
+        {
+            LoadedCredit(Trace());
+            string[] day = { M + "tbsettDate", Today, M + "ddlBranch", "2" };
+            var m = new Browser().SignIn("maker1", "maker123").Get("Inward/InwardPrint.aspx").Post(day.Concat(new[] { M + "ButtonGetItems", "Show" }).ToArray());
+            var page = m.Html;
+            Assert.StartsWith("%PDF", m.PostBack(M + "LinkButtonInward", "", day).Html);
+            Assert.Contains("Karim Enterprise,750.25,credit", new Browser().SignIn("maker1", "maker123").Get("Inward/InwardPrint.aspx").Post(day.Concat(new[] { M + "ButtonGetItems", "Show" }).ToArray()).PostBack(M + "LinkButtonCSV", "", day).Html);
+
+            var a = new Browser().SignIn("admin", "admin123").Get("Inward/InwardActivity.aspx").Post(M + "tbsettDate", Today, M + "ButtonGetItems", "Show");
+            Assert.Contains("maker1 - ", a.Html);
+            Assert.Contains("2:Motijheel:" + Today, a.Html);
+        }
+
+        [Fact]
+        public void ItemRepairedToAnotherBranchIsLoggedAndGetsThatZonesAdvice()
+        {
+            var id = LoadedCredit(Trace());
+            var a = new Browser().SignIn("admin", "admin123").Get("Inward/RepairIn.aspx").Post(M + "TextItemIdFind", id, M + "ButtonFind", "Find");
+            a.Post(M + "ddlOperBranch", "3", M + "ButtonOperBranch", "Change");
+            Assert.Equal("Success : ButtonOperBranch", Message(a));
+            Assert.Equal("3", Browser.Sql("SELECT BranchIdFK FROM EdrIn WHERE EdrInId = " + id + ";"));
+            Assert.Equal("ID:" + id + ", Field:BranchIdFK, 2 to 3", Browser.Sql("SELECT Details FROM ActionLog WHERE Type = 51 AND Details LIKE 'ID:" + id + ",%';"));
+
+            a.Get("Inward/InwardPdf.aspx").Post(M + "tbsettDate", Today, M + "txtStart", "1", M + "ButtonSummary", "Summary");
+            Assert.Contains("Gulshan", a.Html);
+            a.Post(M + "tbsettDate", Today, M + "txtStart", "1", M + "ButtonGeneratePdfs", "Generate");
+            var pdf = Path.Combine(Path.GetDirectoryName(Browser.RunFile("x")), "../src/pdf", DateTime.Now.ToString("ddMMyyyy"), "advice", "Advice_Z3_All_Advice_" + DateTime.Now.ToString("ddMMyyyy") + ".pdf");
+            Assert.StartsWith("%PDF", File.ReadAllText(pdf));
         }
     }
 }

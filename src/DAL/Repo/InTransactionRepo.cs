@@ -311,7 +311,7 @@ namespace EFT_Proj.DAL.Repo
             var next = settDate.Date.AddDays(1);
             int typeInt = (int)type;
 
-            return DB.EdrBatchIns.LongCount(i => i.SettlementDate >= settDate && i.SettlementDate < next &&
+            return DB.EdrBatchIns.Count(i => i.SettlementDate >= settDate && i.SettlementDate < next &&
                                 i.ItemType == typeInt && i.BranchIdFK == branch_id);
         }
 
@@ -332,7 +332,7 @@ namespace EFT_Proj.DAL.Repo
             var next = settDate.Date.AddDays(1);
             int typeInt = (int)type;
 
-            return DB.EdrBatchOuts.LongCount(i => i.SettlementDate >= settDate && i.SettlementDate < next &&
+            return DB.EdrBatchOuts.Count(i => i.SettlementDate >= settDate && i.SettlementDate < next &&
                                 i.ItemType == typeInt && i.BranchIdFK == branch_id);
         }
 
