@@ -928,6 +928,7 @@ INSERT INTO GlAccount (RoutingNumber, GlAccountType, CurrencyCode, GlAccountNumb
  ('999260001', 1, 1, 'USD1400100010000', 'TBLHO'),
  ('999260014', 1, 0, 'BDT1400100010000', 'TBLMTJ'),
  ('999260014', 2, 0, 'BDT1400200010000', 'TBLMTJ'),
+ ('999260014', 4, 0, 'BDT1400400010000', 'TBLMTJ'),
  ('999260014', 5, 0, 'BDT1400500010000', 'TBLMTJ');
 INSERT INTO CompanyInfo (CompanyId, CompanyName, CompanyDesc) VALUES
  ('TBLHO', 'Test Bank Ltd', 'Head office payments'),

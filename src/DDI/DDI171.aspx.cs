@@ -219,7 +219,7 @@ namespace EFT_Proj.DDI {
                 string errorMessage = "";
                 bool result = batchRepo.UnlockDDIBatchOut(getBatchIDFromLabel(), out errorMessage);
                 if (result) {
-                    Response.Redirect("OutwardChecker.aspx");
+                    Response.Redirect("AuthorizeDDI170.aspx");
                 } else {
                     this.ShowMessage(true, errorMessage);
                 }

@@ -306,7 +306,7 @@ namespace EFT_Proj.DDI
             ddiItem.RecvBranchName = tempRecvBranchName;
             ddiItem.AdrCount = AdrCount;
             ddiItem.AdrIndicator = AdrIndicator;
-            ddiItem.Status = (int)DDIOutStatus.CheckerRemake;
+            ddiItem.Status = (int)DDIOutStatus.MakerNew;
             ddiItem.TransactionCode = Convert.ToInt32(ddlTransectionType.SelectedValue); ;
             ddiItem.ReceiverId = tbRcvId.Text;
             ddiItem.ReceiverName = tbRcvName.Text;
@@ -357,7 +357,7 @@ namespace EFT_Proj.DDI
                 var status = batchRepo.UnlockDDIBatchOut(getBatchIDFromLabel(), out Output);
                 if (status)
                 {
-                    Response.Redirect("OutwardRemake.aspx");
+                    Response.Redirect("DDIOutRemake170.aspx");
                 }
                 ShowMessage(true, Output);
             }

@@ -72,5 +72,32 @@ namespace EFT_Proj.Tests
             Assert.Equal(300, sum.RecptCrAmount);
             Assert.Equal(-1700.25, sum.NetAmount);
         }
+
+        [Fact]
+        public void ActiveMandatesAreDueOncePerElapsedPeriodOfTheirFrequencyUntilTheirValidityEnds()
+        {
+            var now = DateTime.Now;
+            using (var db = new EFT_NewEntities())
+            {
+                Func<DDITransactionFrequency, DateTime?, DateTime, DDIBatchOut> mandate = (frequency, last, validTill) => db.DDIBatchOuts.Add(new DDIBatchOut
+                {
+                    BranchIdFK = 2, EffectiveEntryDate = now.AddYears(-2), OperationDate = now, Status = (int)DDIBatchOutStatus.ReadyForTransaction,
+                    Frequency = (byte)frequency, LastTransactionDate = last, ValidTillDate = validTill, CompanyName = frequency + " " + last
+                });
+                mandate(DDITransactionFrequency.Weekly, now.AddDays(-15), now.AddYears(1));
+                mandate(DDITransactionFrequency.Fortnightly, now.AddDays(-13), now.AddYears(1));
+                mandate(DDITransactionFrequency.Motnthly, now.AddMonths(-2).AddDays(-1), now.AddYears(1));
+                mandate(DDITransactionFrequency.Yearly, now.AddMonths(-11), now.AddYears(1));
+                mandate(DDITransactionFrequency.Weekly, now.AddDays(-30), now.AddDays(-1));
+                mandate(DDITransactionFrequency.Report, now.AddYears(-1), now.AddYears(1));
+                db.SaveChanges();
+            }
+            var due = new BatchRepository().GetPendingDDIBatchOutItemsForCurrentDateByBranchId(2).GroupBy(b => (DDITransactionFrequency)b.Frequency).ToDictionary(g => g.Key, g => g.Count());
+            Assert.Equal(2, due[DDITransactionFrequency.Weekly]);
+            Assert.Equal(2, due[DDITransactionFrequency.Motnthly]);
+            Assert.False(due.ContainsKey(DDITransactionFrequency.Fortnightly));
+            Assert.False(due.ContainsKey(DDITransactionFrequency.Yearly));
+            Assert.False(due.ContainsKey(DDITransactionFrequency.Report));
+        }
     }
 }

@@ -34,7 +34,7 @@ namespace EFT_Proj.Tests
         }
 
         // Generates and sends one batch on Outward/OutwardUpload; gives the file name.
-        static string GenerateAndSend(string batchId)
+        internal static string GenerateAndSend(string batchId)
         {
             var b = new Browser().SignIn("admin", "admin123").Get("Outward/OutwardUpload.aspx");
             b.Click("hdBatchOutId\" value=\"" + batchId + "\"", "Generate XML");
@@ -46,7 +46,7 @@ namespace EFT_Proj.Tests
         }
 
         // The clearing-house stand-in acknowledges the file that arrived on the FTP server.
-        static string Acknowledge(string file, bool reject = false)
+        internal static string Acknowledge(string file, bool reject = false)
         {
             var p = Process.Start(new ProcessStartInfo("mono", Browser.RunFile("clearinghouse/ClearingHouse.exe") + " " + Browser.RunFile("ftp/out") + " " +
                 Browser.RunFile("files/Out/Complete") + " 2" + (reject ? " reject " : " ") + file) { UseShellExecute = false, RedirectStandardOutput = true });
@@ -55,7 +55,7 @@ namespace EFT_Proj.Tests
             return output;
         }
 
-        static Browser ParseAcks()
+        internal static Browser ParseAcks()
         {
             return new Browser().SignIn("admin", "admin123").Get("Outward/ParseAckAll.aspx").Post(M + "txtCount", "50", M + "btnParseAck", "Parse");
         }

@@ -372,7 +372,7 @@ namespace EFT_Proj.DAL.Repo
                         ReceiverName = dd.ReceiverName,
                         PaymentInfo = dd.PaymentInfo,
                         CreationDate = DateTime.Now,
-                        SettlementDate = DateTime.Now,
+                        SettlementDate = DateTime.Now.Date,
                         RecvBankName = dd.RecvBankName,
                         RecvBranchName = dd.RecvBranchName,
                         SenderName = dd.SenderName,
