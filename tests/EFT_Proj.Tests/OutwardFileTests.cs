@@ -46,10 +46,10 @@ namespace EFT_Proj.Tests
         }
 
         // The clearing-house stand-in acknowledges the file that arrived on the FTP server.
-        internal static string Acknowledge(string file, bool reject = false)
+        internal static string Acknowledge(string file, bool reject = false, string session = "2")
         {
             var p = Process.Start(new ProcessStartInfo("mono", Browser.RunFile("clearinghouse/ClearingHouse.exe") + " " + Browser.RunFile("ftp/out") + " " +
-                Browser.RunFile("files/Out/Complete") + " 2" + (reject ? " reject " : " ") + file) { UseShellExecute = false, RedirectStandardOutput = true });
+                Browser.RunFile("files/Out/Complete") + " " + session + (reject ? " reject " : " ") + file) { UseShellExecute = false, RedirectStandardOutput = true });
             var output = p.StandardOutput.ReadToEnd();
             p.WaitForExit();
             return output;
