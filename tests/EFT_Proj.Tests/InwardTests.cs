@@ -153,6 +153,9 @@ namespace EFT_Proj.Tests
             new Browser().SignIn("checker1", "checker123").Get("Inward/CheckItemProcessFinal170.aspx?edrId=" + id).Post("comboRejectReasons", "R03", "Return", "Return");
             Assert.Equal("25", Status(id));
 
+            // Return files (named by the return's EdrIn id) and dishonour files (by EdrOut id) share EFTRet_<date>_<bank>_<id>,
+            // so the return's id is kept clear of the day's dishonours.
+            Browser.Sql("UPDATE sqlite_sequence SET seq = max(seq, (SELECT max(EdrOutId) FROM EdrOut)) WHERE name = 'EdrIn';");
             var r = new Browser().SignIn("checker1", "checker123").Get("Inward/ReturnItemFinal.aspx").Post(M + "tbsettDate", Today, M + "ButtonTxList", "Show");
             r.Click("hdEdrInId\" value=\"" + id + "\"", "Generate and send");
             var file = Browser.Sql("SELECT FilenameItem FROM EdrIn WHERE ParentEdrIn = " + id + ";");

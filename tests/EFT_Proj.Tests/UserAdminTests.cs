@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Threading;
 using System.Text.RegularExpressions;
 using EFT_Proj.Utilities;
 using Xunit;
@@ -112,6 +114,36 @@ namespace EFT_Proj.Tests
             Assert.Equal("Profile unlocked.", Message(admin));
             Assert.Contains("Subject: EFT user unlocked", Browser.Mail(name + "@localhost", 2));
             Assert.Equal("/About170.aspx", new Browser().SignIn(name, password).Path);
+        }
+
+        // With ADServer set, Login binds to the directory that run.sh serves (conf/directory.ldif) and then needs the user in UserEFT.
+        [Fact]
+        public void WithADServerSetSignInTakesTheDirectoryPasswordOfAListedUserOnly()
+        {
+            const string dn = "uid=ldapuser,ou=people,dc=eft,dc=local";
+            Browser.Sql("UPDATE UserEFT SET Name = Name || UserID WHERE Name = '" + dn + "';"); // left by an earlier run
+            var email = NewName("ld") + "@localhost";
+            SaveUser(new Browser().SignIn("admin", "admin123"), dn, "2", true, email);
+            Assert.Contains(dn + " user creation / modification approved.", Message(Approve(dn)));
+            var stored = MailedPassword(email);
+
+            var config = Browser.RunFile("../src/Web.config");
+            var shipped = File.ReadAllText(config);
+            try
+            {
+                File.WriteAllText(config, shipped.Replace("\"ADServer\" value=\"\"", "\"ADServer\" value=\"127.0.0.1:3389\""));
+                Thread.Sleep(3000); // the site restarts on the changed Web.config
+                Assert.Equal("/About170.aspx", new Browser().SignIn(dn, "ldap123").Path);
+                Assert.Contains("The supplied credential is invalid.", new Browser().SignIn(dn, stored).Html);
+                Assert.Contains("User Not Found", new Browser().SignIn("uid=diruser,ou=people,dc=eft,dc=local", "dir123").Html);
+            }
+            finally
+            {
+                File.WriteAllText(config, shipped);
+                Thread.Sleep(3000);
+            }
+            Assert.Equal("/Login.aspx", new Browser().SignIn(dn, "ldap123").Path);
+            Assert.Equal("/About170.aspx", new Browser().SignIn(dn, stored).Path);
         }
 
         [Fact]
