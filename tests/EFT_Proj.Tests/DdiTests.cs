@@ -16,12 +16,12 @@ namespace EFT_Proj.Tests
         static string Label(Browser b, string id) { return Regex.Match(b.Html, "id=\"ctl00_MainContent_" + id + "\"[^>]*>([^<]*)<").Groups[1].Value; }
 
         // maker1 keys in a monthly mandate batch of one debit of 300 from the debtor's account at Other Bank Dhanmondi.
-        static Browser NewMandate(string debtor, string amount = "300")
+        internal static Browser NewMandate(string debtor, string amount = "300", int tillDays = 365)
         {
             var b = new Browser().SignIn("maker1", "maker123").Get("DDI/InsertDDI170.aspx");
             if (b.Html.Contains("ctl00$MainContent$ButtonCancelBatch")) b.Post(M + "ButtonCancelBatch", "Cancel batch");
             string[] batch = { M + "ddlCurrency", "0", M + "eftApplicationType", "3", M + "DropDownListServiceClass", "225", M + "rblFrequency", "3",
-                M + "tbsettDate", DateTime.Now.ToString("dd/MM/yyyy"), M + "tbsettTillDate", DateTime.Now.AddYears(1).ToString("dd/MM/yyyy") };
+                M + "tbsettDate", DateTime.Now.ToString("dd/MM/yyyy"), M + "tbsettTillDate", DateTime.Now.AddDays(tillDays).ToString("dd/MM/yyyy") };
             b.PostBack(M + "DropDownListServiceClass", "", batch);
             b.Post(batch.Concat(new[] { M + "tbCompanyId", "ACME01", M + "tbCompanyName", "Acme Garments Ltd", M + "tbDescription", "LOAN", M + "CreateBatchBtn", "Create batch" }).ToArray());
             string[] from = { M + "tbSenderAcc", "0001001000001", M + "tbSenderName", "Rahim Traders", M + "tbPaymentInfo", "Loan EMI", M + "tbSenderEmail", "lender@localhost" };
@@ -31,7 +31,7 @@ namespace EFT_Proj.Tests
                 M + "tbRcvAccountNum", "8880001", M + "tbAmount", amount, M + "tbRcvId", "M1", M + "tbRcvName", debtor, M + "tbReceiverEmail", "debtor@localhost", M + "btCreateItem", "Add item" }).ToArray());
         }
 
-        static string CloseMandate(Browser b)
+        internal static string CloseMandate(Browser b)
         {
             var id = Label(b, "LabelSelectedBatchID");
             b.Post(M + "ButtonCloseBatch2", "Close batch");
@@ -39,7 +39,7 @@ namespace EFT_Proj.Tests
             return id;
         }
 
-        static Browser LockForAuthorisation(string id)
+        internal static Browser LockForAuthorisation(string id)
         {
             var c = new Browser().SignIn("checker1", "checker123").Get("DDI/AuthorizeDDI170.aspx");
             if (c.Html.Contains("ctl00$MainContent$ButtonUnlockBatch")) c.Post(M + "ButtonUnlockBatch", "Unlock batch");

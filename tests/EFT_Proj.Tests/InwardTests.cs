@@ -168,7 +168,7 @@ namespace EFT_Proj.Tests
         }
 
         // A return (code 21 for a credit, 26 for a debit) from Other Bank of our outward item with the trace.
-        static string ReturnOf(string originalTrace, string code)
+        internal static string ReturnOf(string originalTrace, string code)
         {
             return InwardFile(Trace(), "5551112", "Api Receiver", "000000032150", code,
                 "<AddendaTypeCode>99</AddendaTypeCode><ReturnReason>R03</ReturnReason><OriginalTraceNumber>" + originalTrace + "</OriginalTraceNumber><AddendaInformation>No account</AddendaInformation>")

@@ -45,11 +45,11 @@ namespace EFT_Proj.Tests
             return file;
         }
 
-        // The clearing-house stand-in acknowledges the file that arrived on the FTP server.
-        internal static string Acknowledge(string file, bool reject = false, string session = "2")
+        // The clearing-house stand-in acknowledges the file that arrived on the FTP server (return files: ftp/outret, files/OutReturn/Complete).
+        internal static string Acknowledge(string file, bool reject = false, string session = "2", string ftp = "ftp/out", string complete = "files/Out/Complete")
         {
-            var p = Process.Start(new ProcessStartInfo("mono", Browser.RunFile("clearinghouse/ClearingHouse.exe") + " " + Browser.RunFile("ftp/out") + " " +
-                Browser.RunFile("files/Out/Complete") + " " + session + (reject ? " reject " : " ") + file) { UseShellExecute = false, RedirectStandardOutput = true });
+            var p = Process.Start(new ProcessStartInfo("mono", Browser.RunFile("clearinghouse/ClearingHouse.exe") + " " + Browser.RunFile(ftp) + " " +
+                Browser.RunFile(complete) + " " + session + (reject ? " reject " : " ") + file) { UseShellExecute = false, RedirectStandardOutput = true });
             var output = p.StandardOutput.ReadToEnd();
             p.WaitForExit();
             return output;
