@@ -6,6 +6,8 @@ using Xunit;
 
 namespace EFT_Proj.Tests
 {
+    using static Browser;
+
     // Branches, banks, GL accounts, holidays, settings, account names, customers, messages and item
     // look-up, driven through the running site.
     public class AdminPagesTests
@@ -13,8 +15,6 @@ namespace EFT_Proj.Tests
         const string M = "ctl00$MainContent$";
 
         static string Suffix() { return DateTime.Now.Ticks.ToString().Substring(11); }
-
-        static string Label(Browser b, string id) { return Regex.Match(b.Html, "id=\"ctl00_MainContent_" + id + "\"[^>]*>([^<]*)<").Groups[1].Value; }
 
         static string Value(Browser b, string id) { return Regex.Match(b.Html, "value=\"([^\"]*)\"[^>]*id=\"ctl00_MainContent_" + id + "\"").Groups[1].Value; }
 

@@ -21,6 +21,13 @@ namespace EFT_Proj.Tests
 
         public Browser Get(string path) { return Take(http.GetAsync(path).Result); }
 
+        // The text of the page's message label (labelError, on the master page or not). The test classes take
+        // Message and Label by "using static Browser;" inside their namespace, where it comes before EFT_Proj.Message.
+        public static string Message(Browser b) { return Regex.Match(b.Html, "id=\"(ctl00_MainContent_)?labelError\"[^>]*>([^<]*)<").Groups[2].Value; }
+
+        // The text of the master page's label with the id.
+        public static string Label(Browser b, string id) { return Regex.Match(b.Html, "id=\"ctl00_MainContent_" + id + "\"[^>]*>([^<]*)<").Groups[1].Value; }
+
         // Posts the form of the last page: its hidden fields, then the given fields (names as in the
         // markup's rendered "name" attributes, e.g. LoginUser$UserName).
         public Browser Post(params string[] nameValues)

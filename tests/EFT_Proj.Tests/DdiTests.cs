@@ -5,15 +5,13 @@ using Xunit;
 
 namespace EFT_Proj.Tests
 {
+    using static Browser;
+
     // Direct-debit mandates: made, authorised, remade, amended, their due debits generated and sent,
     // and the originators credited in the core-banking stand-in.
     public class DdiTests
     {
         const string M = "ctl00$MainContent$";
-
-        static string Message(Browser b) { return Regex.Match(b.Html, "id=\"ctl00_MainContent_labelError\"[^>]*>([^<]*)<").Groups[1].Value; }
-
-        static string Label(Browser b, string id) { return Regex.Match(b.Html, "id=\"ctl00_MainContent_" + id + "\"[^>]*>([^<]*)<").Groups[1].Value; }
 
         // maker1 keys in a monthly mandate batch of one debit of 300 from the debtor's account at Other Bank Dhanmondi.
         internal static Browser NewMandate(string debtor, string amount = "300", int tillDays = 365)

@@ -6,14 +6,14 @@ using Xunit;
 
 namespace EFT_Proj.Tests
 {
+    using static Browser;
+
     // Inward items: files from the clearing house loaded, checked by maker and checker, posted to
     // the core-banking stand-in, returned, and the returns, NOCs and dishonours of our items.
     public class InwardTests
     {
         const string M = "ctl00$MainContent$";
         static readonly string Today = DateTime.Now.ToString("dd/MM/yyyy");
-
-        static string Message(Browser b) { return Regex.Match(b.Html, "id=\"(ctl00_MainContent_)?labelError\"[^>]*>([^<]*)<").Groups[2].Value; }
 
         internal static string Trace() { return "99726003" + DateTime.Now.Ticks.ToString().Substring(11); }
 

@@ -6,13 +6,13 @@ using Xunit;
 
 namespace EFT_Proj.Tests
 {
+    using static Browser;
+
     // Outward files: XML by FTP to the clearing house, its acknowledgements (stubs/ClearingHouse),
     // NOCs, the routing look-up and the Web API.
     public class OutwardFileTests
     {
         const string M = "ctl00$MainContent$";
-
-        static string Message(Browser b) { return Regex.Match(b.Html, "id=\"ctl00_MainContent_labelError\"[^>]*>([^<]*)<").Groups[1].Value; }
 
         static string Api(string json)
         {

@@ -6,15 +6,13 @@ using Xunit;
 
 namespace EFT_Proj.Tests
 {
+    using static Browser;
+
     // Outward items made and checked through the 170 pages, posted to the core-banking stand-in.
     public class OutwardTests
     {
         const string M = "ctl00$MainContent$";
         static readonly string Today = DateTime.Now.ToString("dd/MM/yyyy");
-
-        static string Message(Browser b) { return Regex.Match(b.Html, "id=\"ctl00_MainContent_labelError\"[^>]*>([^<]*)<").Groups[1].Value; }
-
-        static string Label(Browser b, string id) { return Regex.Match(b.Html, "id=\"ctl00_MainContent_" + id + "\"[^>]*>([^<]*)<").Groups[1].Value; }
 
         // A balance of the core-banking stand-in (run/cbs/data/accounts.txt).
         internal static decimal Balance(string account)

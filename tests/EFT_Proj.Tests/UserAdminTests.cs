@@ -7,14 +7,14 @@ using Xunit;
 
 namespace EFT_Proj.Tests
 {
+    using static Browser;
+
     // The administration of users and access (Admin pages), driven through the running site.
     public class UserAdminTests
     {
         const string M = "ctl00$MainContent$";
 
         static string NewName(string prefix) { return prefix + DateTime.Now.Ticks.ToString().Substring(9); }
-
-        static string Message(Browser b) { return Regex.Match(b.Html, "id=\"ctl00_MainContent_labelError\">([^<]*)<").Groups[1].Value; }
 
         static string MailedPassword(string address, int count = 1)
         {
