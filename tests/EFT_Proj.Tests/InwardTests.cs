@@ -175,14 +175,10 @@ namespace EFT_Proj.Tests
                 .Replace("<ReceivingBank>99926001</ReceivingBank><CheckDigit>4</CheckDigit>", "<ReceivingBank>99926000</ReceivingBank><CheckDigit>1</CheckDigit>");
         }
 
-        // An outward item of the head office made ready to send through the Web API, with sender and receiver mail addresses.
+        // An outward item of the head office made ready to send through the Web API, with the sender's mail address; gives its trace number.
         static string OutwardItem(string side, string code)
         {
-            var json = "{\"isVal\":\"false\",\"currency\":\"BDT\",\"appType\":\"CCD\",\"serClass\":\"" + side + "\",\"comId\":\"ACME01\",\"comName\":\"Acme\",\"batDesc\":\"SALARY\",\"discData\":\"DEC\"," +
-                "\"makerUsrName\":\"maker1\",\"makerPass\":\"maker123\",\"checkerUsrName\":\"checker1\",\"checkerPass\":\"checker123\",\"outItems\":[{\"senderAcc\":\"0001001000001\",\"senderName\":\"Rahim Traders\"," +
-                "\"paymentInfo\":\"Dec salary\",\"senderEmail\":\"originator@localhost\",\"rcvBranchCode\":\"997260016\",\"transCode\":\"" + code + "\",\"rcvAccNum\":\"5551112\",\"amount\":\"321.50\",\"rcvId\":\"A1\"," +
-                "\"rcvName\":\"Api Receiver\",\"recEmail\":\"payer@localhost\",\"ftNo\":\"FTAPI0001\"}]}";
-            var batch = Regex.Match(new Browser().PageMethod("api/EdrOut", "CreateItems", json), "\"BatchId\":(\\d+)").Groups[1].Value;
+            var batch = OutwardFileTests.ApiBatch("Api Receiver", side, code, senderEmail: "originator@localhost");
             return Browser.Sql("SELECT TraceNumber FROM EdrOut WHERE BatchOutIdFK = " + batch + ";");
         }
 

@@ -20,17 +20,18 @@ namespace EFT_Proj.Tests
         }
 
         // A batch of one item created ready to send through the Web API, maker1 and checker1.
-        static string ApiJson(string receiver, string validateOnly = "false", string routing = "997260016", string checker = "checker1", string checkerPass = "checker123", string side = "Credit", string code = "22")
+        static string ApiJson(string receiver, string validateOnly = "false", string routing = "997260016", string checker = "checker1", string checkerPass = "checker123", string side = "Credit", string code = "22",
+            string currency = "BDT", string amount = "321.50", string senderEmail = "")
         {
-            return "{\"isVal\":\"" + validateOnly + "\",\"currency\":\"BDT\",\"appType\":\"CCD\",\"serClass\":\"" + side + "\",\"comId\":\"ACME01\",\"comName\":\"Acme\",\"batDesc\":\"SALARY\",\"discData\":\"DEC\"," +
+            return "{\"isVal\":\"" + validateOnly + "\",\"currency\":\"" + currency + "\",\"appType\":\"CCD\",\"serClass\":\"" + side + "\",\"comId\":\"ACME01\",\"comName\":\"Acme\",\"batDesc\":\"SALARY\",\"discData\":\"DEC\"," +
                 "\"makerUsrName\":\"maker1\",\"makerPass\":\"maker123\",\"checkerUsrName\":\"" + checker + "\",\"checkerPass\":\"" + checkerPass + "\",\"outItems\":[{\"senderAcc\":\"0001001000001\",\"senderName\":\"Rahim Traders\"," +
-                "\"paymentInfo\":\"Dec salary\",\"senderEmail\":\"\",\"rcvBranchCode\":\"" + routing + "\",\"transCode\":\"" + code + "\",\"rcvAccNum\":\"5551112\",\"amount\":\"321.50\",\"rcvId\":\"A1\"," +
+                "\"paymentInfo\":\"Dec salary\",\"senderEmail\":\"" + senderEmail + "\",\"rcvBranchCode\":\"" + routing + "\",\"transCode\":\"" + code + "\",\"rcvAccNum\":\"5551112\",\"amount\":\"" + amount + "\",\"rcvId\":\"A1\"," +
                 "\"rcvName\":\"" + receiver + "\",\"recEmail\":\"debtor@localhost\",\"ftNo\":\"FTAPI0001\"}]}";
         }
 
-        static string ApiBatch(string receiver, string side = "Credit", string code = "22")
+        internal static string ApiBatch(string receiver, string side = "Credit", string code = "22", string currency = "BDT", string amount = "321.50", string senderEmail = "")
         {
-            return Regex.Match(Api(ApiJson(receiver, side: side, code: code)), "\"BatchId\":(\\d+)").Groups[1].Value;
+            return Regex.Match(Api(ApiJson(receiver, side: side, code: code, currency: currency, amount: amount, senderEmail: senderEmail)), "\"BatchId\":(\\d+)").Groups[1].Value;
         }
 
         // Generates and sends one batch on Outward/OutwardUpload; gives the file name.

@@ -29,19 +29,10 @@ namespace EFT_Proj.Tests
                 .Select(v => decimal.Parse(v, NumberStyles.Number, CultureInfo.InvariantCulture)).ToArray()).DefaultIfEmpty(new decimal[count]).First();
         }
 
-        // A batch of one credit from Rahim Traders through the Web API, ready to send; gives its BatchOutId.
-        static string ApiBatch(string currency, string amount, string receiver)
-        {
-            var json = "{\"isVal\":\"false\",\"currency\":\"" + currency + "\",\"appType\":\"CCD\",\"serClass\":\"Credit\",\"comId\":\"ACME01\",\"comName\":\"Acme\",\"batDesc\":\"SALARY\",\"discData\":\"DEC\"," +
-                "\"makerUsrName\":\"maker1\",\"makerPass\":\"maker123\",\"checkerUsrName\":\"checker1\",\"checkerPass\":\"checker123\",\"outItems\":[{\"senderAcc\":\"0001001000001\",\"senderName\":\"Rahim Traders\"," +
-                "\"paymentInfo\":\"Dec salary\",\"senderEmail\":\"\",\"rcvBranchCode\":\"997260016\",\"transCode\":\"22\",\"rcvAccNum\":\"5551112\",\"amount\":\"" + amount + "\",\"rcvId\":\"A1\",\"rcvName\":\"" + receiver + "\",\"recEmail\":\"\",\"ftNo\":\"FT1\"}]}";
-            return Regex.Match(new Browser().PageMethod("api/EdrOut", "CreateItems", json), "\"BatchId\":(\\d+)").Groups[1].Value;
-        }
-
         // The batch sent, acknowledged in session 1 and finalised.
         static string FinalisedBatch(string currency, string amount, string receiver)
         {
-            var batch = ApiBatch(currency, amount, receiver);
+            var batch = OutwardFileTests.ApiBatch(receiver, currency: currency, amount: amount);
             OutwardFileTests.Acknowledge(OutwardFileTests.GenerateAndSend(batch), session: "1");
             OutwardFileTests.ParseAcks();
             return batch;
@@ -54,6 +45,15 @@ namespace EFT_Proj.Tests
             InwardTests.Load("Inward", "Inward/Download170.aspx", trace + ".xml",
                 InwardTests.InwardFile(trace, account, receiver, paisa).Replace("<Currency>BDT</Currency>", "<Currency>" + currency + "</Currency>"));
             return trace;
+        }
+
+        // An inward item of the currency for Motijheel, returned (R03) by maker1 and then checker1; gives its EdrInId.
+        static string ReturnedInward(string currency, string receiver, string paisa)
+        {
+            var id = Browser.Sql("SELECT EdrInId FROM EdrIn WHERE TraceNumber = '" + Inward(currency, "0001001000002", receiver, paisa) + "';");
+            new Browser().SignIn("maker1", "maker123").Get("Inward/CheckItemProcess170.aspx?edrId=" + id).Post("comboRejectReasons", "R03", "Return", "Return");
+            new Browser().SignIn("checker1", "checker123").Get("Inward/CheckItemProcessFinal170.aspx?edrId=" + id).Post("comboRejectReasons", "R03", "Return", "Return");
+            return id;
         }
 
         [Fact]
@@ -77,12 +77,10 @@ namespace EFT_Proj.Tests
         {
             var tag = DateTime.Now.Ticks.ToString().Substring(10);
             var batch = FinalisedBatch("USD", "100.00", "Usd Sent " + tag);
-            ApiBatch("USD", "7.00", "Usd Unsent " + tag);
+            OutwardFileTests.ApiBatch("Usd Unsent " + tag, currency: "USD", amount: "7.00");
             Inward("USD", "00010010000021", "Fourteen " + tag, "000000020000");
             Inward("USD", "0001001000002", "Thirteen " + tag, "000000030000");
-            var returned = Browser.Sql("SELECT EdrInId FROM EdrIn WHERE TraceNumber = '" + Inward("USD", "0001001000002", "Returned " + tag, "000000040000") + "';");
-            new Browser().SignIn("maker1", "maker123").Get("Inward/CheckItemProcess170.aspx?edrId=" + returned).Post("comboRejectReasons", "R03", "Return", "Return");
-            new Browser().SignIn("checker1", "checker123").Get("Inward/CheckItemProcessFinal170.aspx?edrId=" + returned).Post("comboRejectReasons", "R03", "Return", "Return");
+            var returned = ReturnedInward("USD", "Returned " + tag, "000000040000");
             Assert.Contains(Report(new Browser().SignIn("admin", "admin123"), "14", "1"), r => r.Contains("|InwardCheckerReturnedFinal|") && r.Contains("|Returned " + tag + "|"));
 
             new Browser().SignIn("checker1", "checker123").Get("Inward/ReturnItemFinal.aspx").Post(M + "tbsettDate", DateTime.Now.ToString("dd/MM/yyyy"), M + "ButtonTxList", "Show")
@@ -121,11 +119,11 @@ namespace EFT_Proj.Tests
                 .Select(r => r.Split('|').Skip(2).Select(int.Parse).ToArray()).DefaultIfEmpty(new int[7]).First();
             var before = headOffice();
             var tag = DateTime.Now.Ticks.ToString().Substring(10);
-            ApiBatch("EUR", "10.00", "Eur Ready " + tag);
+            OutwardFileTests.ApiBatch("Eur Ready " + tag, currency: "EUR", amount: "10.00");
             var finalised = FinalisedBatch("EUR", "20.00", "Eur Final " + tag);
-            var otherSession = ApiBatch("EUR", "30.00", "Eur Session Two " + tag);
+            var otherSession = OutwardFileTests.ApiBatch("Eur Session Two " + tag, currency: "EUR", amount: "30.00");
             OutwardFileTests.Acknowledge(OutwardFileTests.GenerateAndSend(otherSession), session: "2");
-            var rejected = ApiBatch("EUR", "40.00", "Eur Rejected " + tag);
+            var rejected = OutwardFileTests.ApiBatch("Eur Rejected " + tag, currency: "EUR", amount: "40.00");
             OutwardFileTests.Acknowledge(OutwardFileTests.GenerateAndSend(rejected), true);
             OutwardFileTests.ParseAcks();
             new Browser().SignIn("admin", "admin123").Get("Outward/ProcessFinalizedBatch.aspx?batchId=" + rejected).Post("buttonRemake", "Remake");
@@ -146,7 +144,7 @@ namespace EFT_Proj.Tests
             var datewise = figures("101", today);
             var branchwise = figures("100", "HO");
             FinalisedBatch("GBP", "55.17", "Gbp Charged");
-            ApiBatch("GBP", "66.18", "Gbp Unsent");
+            OutwardFileTests.ApiBatch("Gbp Unsent", currency: "GBP", amount: "66.18");
 
             Assert.Equal(new[] { datewise[0] + 1, datewise[1] + 1.15m }, figures("101", today));
             Assert.Equal(new[] { branchwise[0] + 1, branchwise[1] + 1.15m }, figures("100", "HO"));
@@ -228,10 +226,8 @@ namespace EFT_Proj.Tests
             var adminBefore = Home(new Browser().SignIn("admin", "admin123"), admin);
             var branchBefore = Home(new Browser().SignIn("maker1", "maker123"), branch);
             FinalisedBatch("GBP", "100.00", "Gbp Home");
-            var returned = Browser.Sql("SELECT EdrInId FROM EdrIn WHERE TraceNumber = '" + Inward("GBP", "0001001000002", "Gbp Home In", "000000004000") + "';");
-            new Browser().SignIn("maker1", "maker123").Get("Inward/CheckItemProcess170.aspx?edrId=" + returned).Post("comboRejectReasons", "R03", "Return", "Return");
-            new Browser().SignIn("checker1", "checker123").Get("Inward/CheckItemProcessFinal170.aspx?edrId=" + returned).Post("comboRejectReasons", "R03", "Return", "Return");
-            ApiBatch("GBP", "5.00", "Gbp Home Unsent");
+            ReturnedInward("GBP", "Gbp Home In", "000000004000");
+            OutwardFileTests.ApiBatch("Gbp Home Unsent", currency: "GBP", amount: "5.00");
             OutwardTests.ApprovedBatch("Home Unsent");
 
             // Outward Cr items, amount, Dr items, amount; Inward the same; Total Origin; Total Receipt; net; pending counts.
