@@ -1,4 +1,4 @@
-<%@ Page Title="Process Pending DDI" Language="C#" MasterPageFile="~/SiteMaster.master" AutoEventWireup="true" CodeBehind="ProcssPendingDDI.aspx.cs" Inherits="EFT_Proj.DDI.ProcssPendingDDI170" %>
+<%@ Page Title="Process Pending DDI" Language="C#" MasterPageFile="~/SiteMaster.master" AutoEventWireup="true" EnableEventValidation="false" CodeBehind="ProcssPendingDDI.aspx.cs" Inherits="EFT_Proj.DDI.ProcssPendingDDI170" %>
 <asp:Content ID="MainBody" ContentPlaceHolderID="MainContent" runat="server">
     <asp:ScriptManager ID="ScriptManager1" runat="server" EnablePartialRendering="false" />
     <h2>Process pending DDI</h2>

@@ -1,4 +1,4 @@
-<%@ Page Title="Inward Maker" Language="C#" MasterPageFile="~/SiteMaster.master" AutoEventWireup="true" CodeBehind="CheckItem170copy.aspx.cs" Inherits="EFT_Proj.Inward.CheckItem170" %>
+<%@ Page Title="Inward Maker" Language="C#" MasterPageFile="~/SiteMaster.master" AutoEventWireup="true" EnableEventValidation="false" CodeBehind="CheckItem170copy.aspx.cs" Inherits="EFT_Proj.Inward.CheckItem170" %>
 <asp:Content ID="MainBody" ContentPlaceHolderID="MainContent" runat="server">
     <asp:ScriptManager ID="ScriptManager1" runat="server" EnablePartialRendering="false" />
     <h2>Inward maker</h2>

@@ -59,6 +59,14 @@ namespace EFT_Proj.Tests
             return Take(http.PostAsync(new Uri(new Uri(Root.TrimEnd('/') + Path), action), content).Result);
         }
 
+        // The name and value of the group's radio button that the page rendered checked, as a browser posts it; none when none is.
+        public string[] Checked(string group)
+        {
+            var radio = Regex.Matches(Html, "<input[^>]*type=\"radio\"[^>]*>").Cast<Match>().Select(m => m.Value)
+                .FirstOrDefault(r => Attr(r, "name") == group && r.Contains("checked=\"checked\""));
+            return radio == null ? new string[0] : new[] { group, Attr(radio, "value") };
+        }
+
         // Posts back a command of a control, as its __doPostBack link does (e.g. a grid's "Select$0").
         public Browser PostBack(string target, string argument, params string[] nameValues)
         {
@@ -109,7 +117,7 @@ namespace EFT_Proj.Tests
         {
             var p = Process.Start(new ProcessStartInfo("sqlite3", "src/App_Data/eft.db")
                 { WorkingDirectory = RepoRoot, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
-            p.StandardInput.Write(sql);
+            p.StandardInput.Write(".timeout 10000\n" + sql); // waits while the site holds the database locked
             p.StandardInput.Close();
             var output = p.StandardOutput.ReadToEnd().Trim();
             p.WaitForExit();

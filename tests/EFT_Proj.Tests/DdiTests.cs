@@ -61,9 +61,9 @@ namespace EFT_Proj.Tests
             Assert.Equal("104|" + debtor, Browser.Sql("SELECT b.Status, d.ReceiverName FROM DDIBatchOut b JOIN DDIOut d ON d.DDIBatchOutIdFK = b.DDIBatchOutId WHERE b.DDIBatchOutId = " + id + ";"));
         }
 
-        static string ActiveMandate(string debtor)
+        static string ActiveMandate(string debtor, string amount = "300")
         {
-            var id = CloseMandate(NewMandate(debtor));
+            var id = CloseMandate(NewMandate(debtor, amount));
             LockForAuthorisation(id).Post(M + "ButtonYes", "Yes");
             return id;
         }
@@ -103,35 +103,45 @@ namespace EFT_Proj.Tests
         }
 
         [Fact]
-        public void DueDebitIsGeneratedOnceSentAndItsOriginatorCreditedOnce()
+        public void DueDebitIsGeneratedOnceSentAndItsOriginatorCreditedOnceForTheTickedItemOnly()
         {
             var debtor = Debtor();
             var mandate = ActiveMandate(debtor);
+            var other = Debtor() + " B";
+            ActiveMandate(other, "250");
             var p = new Browser().SignIn("maker1", "maker123").Get("DDI/InsertPendingDDI170.aspx").Post(M + "DDBranchPending", "2", M + "PendingItemBtn", "Show");
             Assert.Contains(debtor, p.Html);
             p.Post(M + "DDBranchPending", "2", M + "DDIItemInsertBtn", "Insert");
-            var batch = Browser.Sql("SELECT e.BatchOutIdFK FROM EdrOut e JOIN BatchOut b ON b.BatchOutId = e.BatchOutIdFK WHERE b.BatchNumber = 'DDI' AND e.ReceiverName = '" + debtor + "';");
+            Func<string, string> batchOf = name => Browser.Sql("SELECT e.BatchOutIdFK FROM EdrOut e JOIN BatchOut b ON b.BatchOutId = e.BatchOutIdFK WHERE b.BatchNumber = 'DDI' AND e.ReceiverName = '" + name + "';");
+            var batch = batchOf(debtor);
             Assert.Equal("30|300.0", Browser.Sql("SELECT b.Status, e.AmountDr FROM BatchOut b JOIN EdrOut e ON e.BatchOutIdFK = b.BatchOutId WHERE b.BatchOutId = " + batch + ";"));
             Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), Browser.Sql("SELECT date(LastTransactionDate) FROM DDIBatchOut WHERE DDIBatchOutId = " + mandate + ";"));
             p.Post(M + "DDBranchPending", "2", M + "PendingItemBtn", "Show");
             Assert.DoesNotContain(debtor, p.Html);
 
-            var file = OutwardFileTests.GenerateAndSend(batch);
-            OutwardFileTests.Acknowledge(file);
+            foreach (var b in new[] { batch, batchOf(other) })
+                OutwardFileTests.Acknowledge(OutwardFileTests.GenerateAndSend(b));
             OutwardFileTests.ParseAcks();
             Assert.Equal("31", Browser.Sql("SELECT Status FROM BatchOut WHERE BatchOutId = " + batch + ";"));
 
             var before = OutwardTests.Balance("0001001000001");
             var today = DateTime.Now.ToString("dd/MM/yyyy");
-            string[] range = { M + "ddlBranch", "2", M + "sendingDateFrom", today, M + "sendingDateTo", today, M + "settlementDateFrom", today, M + "settlementDateTo", today, M + "selectItems", "RadioButton2" };
-            var c = new Browser().SignIn("checker1", "checker123").Get("DDI/ProcssPendingDDI170.aspx").Post(range.Concat(new[] { M + "ButtonGetBatches", "Show" }).ToArray());
-            var row = c.Html.Split(new[] { "<tr" }, StringSplitOptions.None).First(r => r.Contains(">" + debtor + "<"));
-            c.Post(range.Concat(new[] { Regex.Match(row, "name=\"([^\"]*chkRow)\"").Groups[1].Value, "on", M + "CallCbsForBatchItems", "Credit" }).ToArray());
+            string[] range = { M + "ddlBranch", "2", M + "sendingDateFrom", today, M + "sendingDateTo", today, M + "settlementDateFrom", today, M + "settlementDateTo", today };
+            Func<Browser, string[], string[]> fields = (b, others) => range.Concat(b.Checked(M + "selectItems")).Concat(others).ToArray(); // as a browser posts them
+            Func<Browser, string, string> row = (b, name) => b.Html.Split(new[] { "<tr" }, StringSplitOptions.None).First(r => r.Contains(">" + name + "<"));
+            var c = new Browser().SignIn("checker1", "checker123").Get("DDI/ProcssPendingDDI170.aspx");
+            c.Post(fields(c, new[] { M + "ButtonGetBatches", "Show" }));
+            Assert.Contains(">" + other + "<", c.Html);
+            var box = Regex.Match(row(c, debtor), "name=\"([^\"]*chkRow)\"").Groups[1].Value;
+            c.PostBack(box, "", fields(c, new[] { box, "on" }));
+            Assert.Empty(c.Checked(M + "selectItems"));
+            c.Post(fields(c, new[] { box, "on", M + "CallCbsForBatchItems", "Credit" }));
             Assert.Equal(before + 300m, OutwardTests.Balance("0001001000001"));
             Assert.NotEqual("", Browser.Sql("SELECT IFNULL(FtNo, '') FROM EdrOut WHERE BatchOutIdFK = " + batch + ";"));
             Assert.NotNull(Browser.Mail("lender@localhost", text: debtor));
-            c.Post(range.Concat(new[] { M + "ButtonGetBatches", "Show" }).ToArray());
-            Assert.DoesNotMatch("name=\"[^\"]*chkRow\"", c.Html.Split(new[] { "<tr" }, StringSplitOptions.None).First(r => r.Contains(">" + debtor + "<")));
+            c.Post(fields(c, new[] { M + "ButtonGetBatches", "Show" }));
+            Assert.DoesNotMatch("name=\"[^\"]*chkRow\"", row(c, debtor));
+            Assert.Matches("name=\"[^\"]*chkRow\"", row(c, other));
         }
     }
 }

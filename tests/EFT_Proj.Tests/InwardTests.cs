@@ -39,20 +39,26 @@ namespace EFT_Proj.Tests
             return new Browser().SignIn("admin", "admin123").Get(page).Post(M + "TextBoxFileCount", "50", M + "ButtonNewFile", "Show").Post(M + "ButtonParseFiles", "Load");
         }
 
-        // An inward credit of 750.25 to Karim Enterprise (0001001000002), loaded from its own file; gives its EdrInId.
-        internal static string LoadedCredit(string trace)
+        // An inward credit (750.25 unless given in paisa) to Karim Enterprise (0001001000002), loaded from its own file; gives its EdrInId.
+        internal static string LoadedCredit(string trace, string paisa = "000000075025")
         {
-            Load("Inward", "Inward/Download170.aspx", trace + ".xml", InwardFile(trace, "0001001000002", "Karim Enterprise", "000000075025"));
+            Load("Inward", "Inward/Download170.aspx", trace + ".xml", InwardFile(trace, "0001001000002", "Karim Enterprise", paisa));
             return Browser.Sql("SELECT EdrInId FROM EdrIn WHERE TraceNumber = '" + trace + "';");
         }
 
-        // The name of the item's check box in the paged list, turning the pages until it shows.
-        static string CheckBoxOf(Browser b, string edrInId, string[] list)
+        // The list's fields and the others, with the select-all radio button that the page rendered checked, as a browser posts them.
+        static string[] Fields(Browser b, string[] list, params string[] others) { return list.Concat(b.Checked(M + "selectItems")).Concat(others).ToArray(); }
+
+        // Ticks the item's check box in the paged list (turning the pages until it shows) through the box's postback; gives the box's name.
+        static string Tick(Browser b, string edrInId, string[] list)
         {
             for (int page = 2; page < 50 && !b.Html.Contains("creditMultiCheckerHidden\" value=\"" + edrInId + "\""); page++)
-                b.PostBack(M + "gridviewTxList", "Page$" + page, list);
+                b.PostBack(M + "gridviewTxList", "Page$" + page, Fields(b, list));
             var row = b.Html.Split(new[] { "<tr" }, StringSplitOptions.None).First(r => r.Contains("creditMultiCheckerHidden\" value=\"" + edrInId + "\""));
-            return Regex.Match(row, "name=\"([^\"]*creditMultiChecker)\"").Groups[1].Value;
+            var box = Regex.Match(row, "name=\"([^\"]*creditMultiChecker)\"").Groups[1].Value;
+            b.PostBack(box, "", Fields(b, list, box, "on"));
+            Assert.Empty(b.Checked(M + "selectItems")); // one of several rows ticked: neither "Select all" nor "Select none"
+            return box;
         }
 
         static string Status(string edrInId) { return Browser.Sql("SELECT Status FROM EdrIn WHERE EdrInId = " + edrInId + ";"); }
@@ -96,16 +102,18 @@ namespace EFT_Proj.Tests
         }
 
         [Fact]
-        public void MakersBulkAcceptPostsTheCreditsAndTheCheckerHonoursWithoutPostingAgain()
+        public void MakersBulkAcceptPostsTheTickedCreditOnlyAndTheCheckerHonoursWithoutPostingAgain()
         {
             var id = LoadedCredit(Trace());
+            var other = LoadedCredit(Trace(), "000000010000");
             var before = OutwardTests.Balance("0001001000002");
-            string[] list = { M + "tbsettDate", Today, M + "ddTransactionType", "2", M + "ddlSession", "-1", M + "selectItems", "RadioButton1" };
-            var m = new Browser().SignIn("maker1", "maker123").Get("Inward/CheckItem170.aspx").Post(list.Concat(new[] { M + "ButtonTxList", "Show" }).ToArray());
-            var box = CheckBoxOf(m, id, list);
-            m.Post(list.Take(6).Concat(new[] { M + "selectItems", "RadioButton2", box, "on", M + "CreditBulkHonor", "Accept" }).ToArray()); // the listed page selects none
+            string[] list = { M + "tbsettDate", Today, M + "ddTransactionType", "2", M + "ddlSession", "-1" };
+            var m = new Browser().SignIn("maker1", "maker123").Get("Inward/CheckItem170.aspx");
+            m.Post(Fields(m, list, M + "ButtonTxList", "Show"));
+            var box = Tick(m, id, list);
+            m.Post(Fields(m, list, box, "on", M + "CreditBulkHonor", "Accept"));
             Assert.StartsWith("CBS ::: 1 item(s) succeed", Message(m));
-            Assert.Equal("51", Status(id));
+            Assert.Equal("51|0", Status(id) + "|" + Status(other));
             Assert.Equal(before + 750.25m, OutwardTests.Balance("0001001000002"));
 
             var c = new Browser().SignIn("checker1", "checker123").Get("Inward/CheckItemProcessFinal170.aspx?edrId=" + id).Post("Accept", "Accept");
@@ -115,17 +123,20 @@ namespace EFT_Proj.Tests
         }
 
         [Fact]
-        public void CheckersBulkHonourPostsTheMakersAcceptedCreditsWithASummary()
+        public void CheckersBulkHonourPostsTheTickedAcceptedCreditOnlyWithASummary()
         {
             var id = LoadedCredit(Trace());
-            new Browser().SignIn("maker1", "maker123").Get("Inward/CheckItemProcess170.aspx?edrId=" + id).Post("Accept", "Accept");
+            var other = LoadedCredit(Trace(), "000000010000");
+            foreach (var item in new[] { id, other })
+                new Browser().SignIn("maker1", "maker123").Get("Inward/CheckItemProcess170.aspx?edrId=" + item).Post("Accept", "Accept");
             var before = OutwardTests.Balance("0001001000002");
-            string[] list = { M + "tbsettDate", Today, M + "ddTransactionType", "2", M + "ddlSession", "-1", M + "selectItems", "RadioButton1" };
-            var c = new Browser().SignIn("checker1", "checker123").Get("Inward/CheckItemFinal170.aspx").Post(list.Concat(new[] { M + "ButtonTxList", "Show" }).ToArray());
-            var box = CheckBoxOf(c, id, list);
-            c.Post(list.Take(6).Concat(new[] { M + "selectItems", "RadioButton2", box, "on", M + "CreditBulkHonor", "Honour" }).ToArray());
+            string[] list = { M + "tbsettDate", Today, M + "ddTransactionType", "2", M + "ddlSession", "-1" };
+            var c = new Browser().SignIn("checker1", "checker123").Get("Inward/CheckItemFinal170.aspx");
+            c.Post(Fields(c, list, M + "ButtonTxList", "Show"));
+            var box = Tick(c, id, list);
+            c.Post(Fields(c, list, box, "on", M + "CreditBulkHonor", "Honour"));
             Assert.StartsWith("CBS ::: 1 item(s) succeed", Message(c));
-            Assert.Equal("20", Status(id));
+            Assert.Equal("20|51", Status(id) + "|" + Status(other));
             Assert.Equal(before + 750.25m, OutwardTests.Balance("0001001000002"));
         }
 
