@@ -46,19 +46,20 @@ namespace EFT_Proj.Tests
             return Browser.Sql("SELECT EdrInId FROM EdrIn WHERE TraceNumber = '" + trace + "';");
         }
 
-        // The list's fields and the others, with the select-all radio button that the page rendered checked, as a browser posts them.
-        static string[] Fields(Browser b, string[] list, params string[] others) { return list.Concat(b.Checked(M + "selectItems")).Concat(others).ToArray(); }
-
-        // Ticks the item's check box in the paged list (turning the pages until it shows) through the box's postback; gives the box's name.
-        static string Tick(Browser b, string edrInId, string[] list)
+        // Lists the day's credits on the page, ticks the item's check box (turning the pages until it shows) through the
+        // box's postback and presses the page's button, each post with the select-all radio that the page rendered checked, as a browser does.
+        static Browser TickAndPress(Browser b, string page, string edrInId, string button)
         {
-            for (int page = 2; page < 50 && !b.Html.Contains("creditMultiCheckerHidden\" value=\"" + edrInId + "\""); page++)
-                b.PostBack(M + "gridviewTxList", "Page$" + page, Fields(b, list));
+            string[] list = { M + "tbsettDate", Today, M + "ddTransactionType", "2", M + "ddlSession", "-1" };
+            Func<string[], string[]> fields = others => list.Concat(b.Checked(M + "selectItems")).Concat(others).ToArray();
+            b.Get(page).Post(fields(new[] { M + "ButtonTxList", "Show" }));
+            for (int n = 2; n < 50 && !b.Html.Contains("creditMultiCheckerHidden\" value=\"" + edrInId + "\""); n++)
+                b.PostBack(M + "gridviewTxList", "Page$" + n, fields(new string[0]));
             var row = b.Html.Split(new[] { "<tr" }, StringSplitOptions.None).First(r => r.Contains("creditMultiCheckerHidden\" value=\"" + edrInId + "\""));
             var box = Regex.Match(row, "name=\"([^\"]*creditMultiChecker)\"").Groups[1].Value;
-            b.PostBack(box, "", Fields(b, list, box, "on"));
+            b.PostBack(box, "", fields(new[] { box, "on" }));
             Assert.Empty(b.Checked(M + "selectItems")); // one of several rows ticked: neither "Select all" nor "Select none"
-            return box;
+            return b.Post(fields(new[] { box, "on", M + "CreditBulkHonor", button }));
         }
 
         static string Status(string edrInId) { return Browser.Sql("SELECT Status FROM EdrIn WHERE EdrInId = " + edrInId + ";"); }
@@ -107,11 +108,7 @@ namespace EFT_Proj.Tests
             var id = LoadedCredit(Trace());
             var other = LoadedCredit(Trace(), "000000010000");
             var before = OutwardTests.Balance("0001001000002");
-            string[] list = { M + "tbsettDate", Today, M + "ddTransactionType", "2", M + "ddlSession", "-1" };
-            var m = new Browser().SignIn("maker1", "maker123").Get("Inward/CheckItem170.aspx");
-            m.Post(Fields(m, list, M + "ButtonTxList", "Show"));
-            var box = Tick(m, id, list);
-            m.Post(Fields(m, list, box, "on", M + "CreditBulkHonor", "Accept"));
+            var m = TickAndPress(new Browser().SignIn("maker1", "maker123"), "Inward/CheckItem170.aspx", id, "Accept");
             Assert.StartsWith("CBS ::: 1 item(s) succeed", Message(m));
             Assert.Equal("51|0", Status(id) + "|" + Status(other));
             Assert.Equal(before + 750.25m, OutwardTests.Balance("0001001000002"));
@@ -130,11 +127,7 @@ namespace EFT_Proj.Tests
             foreach (var item in new[] { id, other })
                 new Browser().SignIn("maker1", "maker123").Get("Inward/CheckItemProcess170.aspx?edrId=" + item).Post("Accept", "Accept");
             var before = OutwardTests.Balance("0001001000002");
-            string[] list = { M + "tbsettDate", Today, M + "ddTransactionType", "2", M + "ddlSession", "-1" };
-            var c = new Browser().SignIn("checker1", "checker123").Get("Inward/CheckItemFinal170.aspx");
-            c.Post(Fields(c, list, M + "ButtonTxList", "Show"));
-            var box = Tick(c, id, list);
-            c.Post(Fields(c, list, box, "on", M + "CreditBulkHonor", "Honour"));
+            var c = TickAndPress(new Browser().SignIn("checker1", "checker123"), "Inward/CheckItemFinal170.aspx", id, "Honour");
             Assert.StartsWith("CBS ::: 1 item(s) succeed", Message(c));
             Assert.Equal("20|51", Status(id) + "|" + Status(other));
             Assert.Equal(before + 750.25m, OutwardTests.Balance("0001001000002"));
