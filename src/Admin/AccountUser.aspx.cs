@@ -71,9 +71,12 @@ namespace EFT_Proj.Admin
                         FileUpload1.SaveAs(Path.Combine(pathExcel, fileName));
 
                         string accountFilePath = pathExcel + fileName;
-                        FileStream stream = new FileStream(accountFilePath, FileMode.Open, FileAccess.Read);
-                        IExcelDataReader excelReader = ExcelReaderFactory.CreateBinaryReader(stream);
-                        DataTable dt = excelReader.AsDataSet().Tables[0];
+                        DataTable dt;
+                        using (FileStream stream = new FileStream(accountFilePath, FileMode.Open, FileAccess.Read))
+                        using (IExcelDataReader excelReader = ExcelReaderFactory.CreateBinaryReader(stream))
+                        {
+                            dt = excelReader.AsDataSet().Tables[0];
+                        }
                         var accounts = new List<Account>();
 
                         for (int i = 0; i < dt.Rows.Count; i++)

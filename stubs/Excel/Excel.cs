@@ -7,7 +7,7 @@ using System.IO;
 
 namespace Excel
 {
-    public interface IExcelDataReader
+    public interface IExcelDataReader : IDisposable
     {
         DataSet AsDataSet();
         void Close();
@@ -70,5 +70,7 @@ namespace Excel
         }
 
         public void Close() { reader.Close(); }
+
+        public void Dispose() { reader.Dispose(); }
     }
 }
