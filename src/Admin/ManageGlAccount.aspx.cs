@@ -164,6 +164,7 @@ namespace EFT_Proj.Admin
             }
             catch
             {
+                showMessage(true, "GL Account could not be updated. Please check the account list and try again.");
             }
 
         }
@@ -265,7 +266,10 @@ namespace EFT_Proj.Admin
 
                 showMessage(true, result);
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                showMessage(true, "GL Account could not be deleted. Please check the account list and try again.");
+            }
         }
 
 
