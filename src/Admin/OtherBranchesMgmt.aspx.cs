@@ -168,10 +168,12 @@ namespace EFT_Proj.Admin
                     string _mdbFile = System.IO.Path.Combine(_temp, FileUploadExcel.FileName);
                     if (!_mdbFile.ToLower().EndsWith("mdb"))
                     {
-                        System.IO.FileStream stream = System.IO.File.Open(_mdbFile, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                        IExcelDataReader excelReader = ExcelReaderFactory.CreateBinaryReader(stream);
-
-                        var dataset = excelReader.AsDataSet();
+                        System.Data.DataSet dataset;
+                        using (System.IO.FileStream stream = System.IO.File.Open(_mdbFile, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                        using (IExcelDataReader excelReader = ExcelReaderFactory.CreateBinaryReader(stream))
+                        {
+                            dataset = excelReader.AsDataSet();
+                        }
                         var table = dataset.Tables[0];
                         List<OtherBranch> _newBranches = new List<OtherBranch>();
                         List<OtherBranch> _existingBranches = branchRepository.DB.OtherBranches.ToList();
@@ -187,7 +189,7 @@ namespace EFT_Proj.Admin
 
                             if (!string.IsNullOrWhiteSpace(row[_fieldposition].ToString()))
                             {
-                                string _routingNumber = row[_fieldposition + 1].ToString().PadLeft(9,'0');
+                                string _routingNumber = string.IsNullOrWhiteSpace(row[_fieldposition + 1].ToString()) ? "" : row[_fieldposition + 1].ToString().PadLeft(9,'0');
                                 if (i == _firstrow) // remember the first one
                                 {
                                     _bankName = row[_fieldposition].ToString() + " - " + _routingNumber;
@@ -243,10 +245,12 @@ namespace EFT_Proj.Admin
                     FileUploadExcel.SaveAs(System.IO.Path.Combine(_temp, FileUploadExcel.FileName));
 
                     string _mdbFile = System.IO.Path.Combine(_temp, FileUploadExcel.FileName);
-                    System.IO.FileStream stream = System.IO.File.Open(_mdbFile, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                    IExcelDataReader excelReader = ExcelReaderFactory.CreateBinaryReader(stream);
-
-                    var dataset = excelReader.AsDataSet();
+                    System.Data.DataSet dataset;
+                    using (System.IO.FileStream stream = System.IO.File.Open(_mdbFile, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                    using (IExcelDataReader excelReader = ExcelReaderFactory.CreateBinaryReader(stream))
+                    {
+                        dataset = excelReader.AsDataSet();
+                    }
                     var table = dataset.Tables[0];
 
                     List<Branch> _existingBranches = branchRepository.DB.Branches.ToList();
