@@ -164,11 +164,14 @@ namespace EFT_Proj.Admin
 
                     if (!mdbfilename.ToLower().EndsWith("mdb"))
                     {
-                        FileStream stream = new FileStream(mdbfilename, FileMode.Open, FileAccess.Read);
+                        DataTable result;
+                        using (FileStream stream = new FileStream(mdbfilename, FileMode.Open, FileAccess.Read))
                         //1. Reading from a binary Excel file ('97-2003 format; *.xls)
-                        IExcelDataReader excelReader = ExcelReaderFactory.CreateBinaryReader(stream);
-                        //3. DataSet - The result of each spreadsheet will be created in the result.Tables
-                        var result = excelReader.AsDataSet().Tables[0];
+                        using (IExcelDataReader excelReader = ExcelReaderFactory.CreateBinaryReader(stream))
+                        {
+                            //3. DataSet - The result of each spreadsheet will be created in the result.Tables
+                            result = excelReader.AsDataSet().Tables[0];
+                        }
                         List<Bank> banks = new List<Bank>();
                         List<OtherBranch> branches = new List<OtherBranch>();
                         List<Bank> banksDB = branchRepository.DB.Banks.ToList();
@@ -268,11 +271,13 @@ namespace EFT_Proj.Admin
                     var mdbfilename = GetUploadPath(_path, FileUploadExcel.FileName);
                     FileUploadExcel.SaveAs(mdbfilename);
 
-                    FileStream stream = new FileStream(mdbfilename, FileMode.Open, FileAccess.Read);
+                    DataTable result;
+                    using (FileStream stream = new FileStream(mdbfilename, FileMode.Open, FileAccess.Read))
                     //1. Reading from a binary Excel file ('97-2003 format; *.xls)
-                    IExcelDataReader excelReader = ExcelReaderFactory.CreateBinaryReader(stream);
-                    
-                    var result = excelReader.AsDataSet().Tables[0];
+                    using (IExcelDataReader excelReader = ExcelReaderFactory.CreateBinaryReader(stream))
+                    {
+                        result = excelReader.AsDataSet().Tables[0];
+                    }
 
                     List<Branch> branchesDb = branchRepository.DB.Branches.ToList();
 
