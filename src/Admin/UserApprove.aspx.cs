@@ -117,7 +117,7 @@ namespace EFT_Proj.Admin
                 }
 
                 //Show changes made and user info in designated textboxes and labels
-                showMessage(true, altr.Details.Replace(",", "<br>"));
+                showMessage(true, Server.HtmlEncode(altr.Details).Replace(",", "<br>"));
                 TextBoxName.Text = user.Name;
                 LabelUserID.Text = Convert.ToString(user.UserID);
                 txtFullName.Text = user.FullName;
@@ -240,7 +240,7 @@ namespace EFT_Proj.Admin
 
                     // To determine if the approved information is regarding user creation or updation
                     MailingType mailType;
-                    if (userID == 0)
+                    if (statusCode == (int)UserStatus.NewUserPending)
                         mailType = MailingType.ApprovedUserCreation;
                     else
                         mailType = MailingType.ApprovedUserModification;

@@ -66,6 +66,7 @@ namespace EFT_Proj.Tests
             Assert.Contains(name + " user creation / modification approved.", Message(Approve(name)));
             var password = MailedPassword(name + "@localhost");
             Assert.Equal(15, password.Length);
+            Assert.Contains("Subject: EFT user created", Browser.Mail(name + "@localhost"));
             Assert.Equal("/About170.aspx", new Browser().SignIn(name, password).Path);
         }
 
