@@ -384,7 +384,7 @@ namespace EFT_Proj.Builder
 								AddendaTypeCode = "99",
 								ContestedDishonouredRRC = edrReturn.ReturnReason,
 								OriginalTraceNumber = returnedEntry.TraceNumber,
-								OriginalReturnDate = string.Format("{0:yyMMdd}", returnedEntry.SettlementDate),
+								OriginalReturnDate = string.Format("{0:yyMMdd}", mainEntryReturn.SettlementDate),
 								OriginalReceivingBank = returnedEntry.ReceivingBankRt.Substring(0,8),
 								OriginalSettlementDate = returnedEntry.SettlementDate.DayOfYear.ToString().PadLeft(3,'0'),
 								ReturnSettlementDate = mainEntryReturn.SettlementDate.DayOfYear.ToString().PadLeft(3,'0'),
