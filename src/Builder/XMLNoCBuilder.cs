@@ -101,10 +101,10 @@ namespace EFT_Proj.Builder
                 _inwardRepo.SaveAll();
 
                 int entryAddedaEFT = entryAddenda + items;
-                Batch.BCR = ComputeBCR(Batch.BHR, Batch.Item, hashRT.ToString(), debitAmount, creditAmount, entryAddedaEFT, OrigBankRT);
+                Batch.BCR = ComputeBCR(Batch.BHR, Batch.Item, hashRT.ToString(), 0, 0, entryAddedaEFT, OrigBankRT);
                 obj.Batch = new Batch[1];
                 obj.Batch[0] = Batch;
-                obj.FCR = ComputeFCR(obj.FHR, obj.Batch, hashRT.ToString(), debitAmount, creditAmount, 1, entryAddedaEFT);
+                obj.FCR = ComputeFCR(obj.FHR, obj.Batch, hashRT.ToString(), 0, 0, 1, entryAddedaEFT);
 
                 if (CreateXml(obj, path, out error))
                 {
