@@ -284,7 +284,7 @@ namespace EFT_Proj.Utilities
     // BatchOut.Secc holds the name
     public enum EftSecCode
     {
-        CIE = 0, // the default(EftSecCode) entry of ApplicationRepository's list
+        CIE = 0,
         CCD = 1,
         CTX = 2,
         PPD = 3,

@@ -49,7 +49,7 @@ namespace EFT_Proj.DAL.Repo
             var myEnumValues = new[] {    
             EftSecCode.ADV, 
             EftSecCode.CCD, 
-            default(EftSecCode),
+            EftSecCode.CIE,
             EftSecCode.CTX, 
             EftSecCode.PPD};
 
