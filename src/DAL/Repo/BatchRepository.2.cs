@@ -117,13 +117,15 @@ namespace EFT_Proj.DAL.Repo
                     dbatch.Locked = false;
                     error += BatchOutStatus.ReadyToSend.ToString();
                 }
-                // Status is saved before mails are sent, so a mail failure returns false even
-                // though the batch has already moved on.
+                // Status is saved before mails are sent, so a mail failure is noted in the message
+                // but still returns true, because the batch has already moved on.
                 SaveAll();
-                // Mail goes out only when CBS integration is on, with one sender mail and one
-                // receiver mail per item. Missing extra data gives an empty address.
-                if (Settings.NeedCBSIntegrationOutward)
+                // Mail goes out only when CBS integration is on and the batch is ready to send, with
+                // one sender mail and one receiver mail per item. Missing extra data gives an empty address.
+                if (Settings.NeedCBSIntegrationOutward && dbatch.Status == (int)BatchOutStatus.ReadyToSend)
                 {
+                    try
+                    {
                     foreach (var edrOut in edroutlist)
                     {
                         var sender = GetEdrOutExtraDataById(edrOut.EdrOutId);
@@ -151,6 +153,11 @@ namespace EFT_Proj.DAL.Repo
                             MailReceiverName = edrOut.ReceiverName,
                             MailReceiverEmailAddress = sender != null ? sender.ReceiverEmail : ""
                         }, checkerId, MailingType.ReceiverOutCredit);
+                    }
+                    }
+                    catch (Exception mailEx)
+                    {
+                        error += " Mail not sent: " + mailEx.Message;
                     }
                 }
                 return true;
