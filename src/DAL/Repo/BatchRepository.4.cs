@@ -176,6 +176,7 @@ namespace EFT_Proj.DAL.Repo
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
 
@@ -188,8 +189,8 @@ namespace EFT_Proj.DAL.Repo
                 {
                     EdrOutExtraData edrOutExtradata = DB.EdrOutExtraDatas.Where(x => x.EdrOutId == itemId).FirstOrDefault();
                     // The EdrOut must exist for every id, since FtNo is set without a null check;
-                    // a missing id throws, the exception is swallowed, and nothing is saved for
-                    // any item in the list.
+                    // a missing id throws, the exception reaches the caller, and nothing is saved
+                    // for any item in the list.
                     var currentEdrOut = DB.EdrOuts.Where(x => x.EdrOutId == itemId).FirstOrDefault();
                     currentEdrOut.FtNo = t24FtNo;
                     if (edrOutExtradata != null)
@@ -209,6 +210,7 @@ namespace EFT_Proj.DAL.Repo
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
         internal void AddMultipleEdrOutExtraDataForCheckerAndFt(EdrOut item, long checkerId, string t24FtNo, bool isNeedToSave = true)
@@ -236,6 +238,7 @@ namespace EFT_Proj.DAL.Repo
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
 
