@@ -330,12 +330,12 @@ namespace EFT_Proj.DAL.Repo
         }
 
         /// <summary>
-        /// The filter depends only on the flag. false returns every zone and true returns none.
+        /// false returns every zone and true returns the zones with no operating branch.
         /// </summary>
         internal IEnumerable<Zone> GetDistrict(bool unassigned)
         {
             var districts = DB.Zones
-                .Where(d => (!unassigned)).ToList();
+                .Where(d => (!unassigned || d.OperatingBranchId == null)).ToList();
             return districts;
         }
 
