@@ -57,7 +57,7 @@ namespace EFT_Proj.DAL.Repo
                 }
             }
 
-            Regex.Replace(mblCbsFtRequest.PaymentDetailsOrInfo, @"(\s+|@|&|'|\(|\)|<|>|#)", "");
+            mblCbsFtRequest.PaymentDetailsOrInfo = Regex.Replace(mblCbsFtRequest.PaymentDetailsOrInfo ?? "", @"(\s+|@|&|'|\(|\)|<|>|#)", "");
 
             // An empty narrative falls back to "BEFTN TXN".
             mblCbsFtRequest.PaymentDetailsOrInfo = String.IsNullOrEmpty(mblCbsFtRequest.PaymentDetailsOrInfo) ? "BEFTN TXN" : mblCbsFtRequest.PaymentDetailsOrInfo;
