@@ -98,7 +98,8 @@ namespace EFT_Proj.DAL.Repo
         public DateTime GetAvailableWorkingDay(DateTime startDate, int initialDateIncCount = 0)
         {
             // Holidays are loaded once from startDate on, so the loop does no further queries.
-            var holidayData = DB.Holidays.Where(h => h.DateOff >= startDate).OrderBy(h => h.DateOff).ToList();
+            var startDay = startDate.Date;
+            var holidayData = DB.Holidays.Where(h => h.DateOff >= startDay).OrderBy(h => h.DateOff).ToList();
             var daySetFriday = DB.EFTSettings.FirstOrDefault(s => s.Name == DALSettings.IsFridayOpen);
             var daySetSaturday = DB.EFTSettings.FirstOrDefault(s => s.Name == DALSettings.IsSaturdayOpen);
             bool j;
