@@ -127,9 +127,9 @@ namespace EFT_Proj.DAL.Repo
                         OriginCrAmountTemp = grp.Sum(i => i.OriginCrAmountTemp),
                     }).ToList();
                 var ourbranchD = DB.Branches.ToList().ToDictionary(i => i.BranchId, i => i.BranchName);
-                // Null routing numbers become an empty-string key. Duplicate keys make
-                // ToDictionary throw, and that ends in the null return below.
-                var ourbranchDR = DB.Branches.ToList().ToDictionary(i => i.RoutingNumber ?? "", i => i.BranchName);
+                // Null routing numbers become an empty-string key. Where branches share a key,
+                // the first branch's name is kept.
+                var ourbranchDR = DB.Branches.ToList().GroupBy(i => i.RoutingNumber ?? "").ToDictionary(g => g.Key, g => g.First().BranchName);
 
                 // Merges one group into a row named after the routing number's branch (or the
                 // routing number itself when no own branch has it), with the zone's branch name.
