@@ -490,7 +490,7 @@ namespace EFT_Proj.DAL.Repo
             // when no branch can be assigned.
             if (branch == null)
             {
-                throw new Exception("ERROR::File: " + filename + " Branch Not Found. RT: " + item.EDR.ReceivingBank + item.EDR.CheckDigit);
+                throw new EftException("ERROR::File: " + filename + " Branch Not Found. RT: " + item.EDR.ReceivingBank + item.EDR.CheckDigit);
             }
 
             var itemToAdd = new EdrIn

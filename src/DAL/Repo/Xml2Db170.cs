@@ -459,9 +459,7 @@ namespace EFT_Proj.DAL.Repo
 
             if (branchToAssign == null)
             {
-                // This exception is not an EftException, so a single unmatched branch aborts the
-                // whole file.
-                throw new Exception("ERROR::File: " + filename + " Branch Not Found. RT: " + item.EDR.ReceivingBank + item.EDR.CheckDigit);
+                throw new EftException("ERROR::File: " + filename + " Branch Not Found. RT: " + item.EDR.ReceivingBank + item.EDR.CheckDigit);
             }
             var edrIn = new EdrIn
             {
