@@ -345,11 +345,14 @@ namespace EFT_Proj.DAL.Repo
 
             if (Settings.ConfigureBACH1)
             {
-                // Julian-style day number counted from 1 January of the current year, shifted by
+                // Julian-style day number counted from 1 January of the current year (the next year
+                // when a January day is read in December), shifted by
                 // two days: a SettlementJDate of "32" gives 1 Jan + 30 = 31 January. DateFromJDate
                 // shifts by one, so the two conversions are not interchangeable. The result is
                 // then pulled back to the nearest working day.
                 batchIn.SettlementDate = new DateTime(DateTime.Now.Year, 1, 1).AddDays(int.Parse(bat.BHR.SettlementJDate) - 2);
+                if (DateTime.Now.Month == 12 && batchIn.SettlementDate.Month == 1)
+                    batchIn.SettlementDate = batchIn.SettlementDate.AddYears(1);
                 batchIn.SettlementDate = GetLastWorkingDate(batchIn.SettlementDate.Date);
             }
             else
