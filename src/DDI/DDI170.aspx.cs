@@ -265,7 +265,7 @@ namespace EFT_Proj.DDI {
                 HiddenField field = (HiddenField)btn.Parent.FindControl("hdBatchID");
                 long batchid = Convert.ToInt64(field.Value);
                 var batchOut = batchRepo.GetDDIBatchOutById(batchid);
-                if (batchOut != null) {
+                if (batchOut != null && batchRepo.GetActiveDDIBatchWithStatus(BranchId, DDIBatchOutStatus.ReadyForTransaction).Any(b => b.DDIBatchOutId == batchid)) {
                     batchRepo.DeleteDDIBatchOut(batchid);
                     Response.Redirect("AmendOrDeleteDDI170.aspx?msgType=1");
                 } else {
@@ -308,7 +308,7 @@ namespace EFT_Proj.DDI {
                 HiddenField field = (HiddenField)btn.Parent.FindControl("hdEdrOutId");
                 long itemid = Convert.ToInt64(field.Value);
                 DDIOut dDIOut = batchRepo.GetDDIOutById(itemid);
-                if (dDIOut != null) {
+                if (dDIOut != null && dDIOut.DDIBatchOutIdFK == getBatchIDFromLabel()) {
                     long batchid = dDIOut.DDIBatchOutIdFK;
                     dDIOut.Status = 101;
                     dDIOut.DDIBatchOut.Status = 103;
