@@ -99,7 +99,8 @@ namespace EFT_Proj.DDI {
                 HiddenField field = (HiddenField)btn.Parent.FindControl("hdEdrOutId");
                 long itemid = Convert.ToInt64(field.Value);
                 var dDIOut = batchRepo.GetDDIOutById(itemid);
-                if (dDIOut != null) {
+                DDIBatchOut lockedBatch = batchRepo.GetLockedOutDDIBatchWithStatus(UserName, DDIBatchOutStatus.CheckerReady);
+                if (dDIOut != null && lockedBatch != null && dDIOut.DDIBatchOutIdFK == lockedBatch.DDIBatchOutId) {
                     batchRepo.DeleteDDIOutItemByObj(dDIOut);
                     ShowMessage(true, "Item successfully deleted.");
                 } else {
