@@ -54,6 +54,13 @@ namespace EFT_Proj.DDI
                 var button = (System.Web.UI.WebControls.LinkButton)sender;
                 var hdnDDIOutid = (System.Web.UI.WebControls.HiddenField)button.Parent.FindControl("hdEdrOutId");
                 var DDIOutid = Convert.ToInt64(hdnDDIOutid.Value);
+                var lockedBatch = batchRepo.GetLockedOutDDIBatchWithStatus(UserName, DDIBatchOutStatus.MakerRemake);
+                var ddiOut = batchRepo.GetDDIOutById(DDIOutid);
+                if (lockedBatch == null || ddiOut == null || ddiOut.DDIBatchOutIdFK != lockedBatch.DDIBatchOutId)
+                {
+                    this.ShowMessage(true, "Item not found in the locked batch.");
+                    return;
+                }
                 FillItemDetails(DDIOutid);
             }
             catch (Exception ex)
