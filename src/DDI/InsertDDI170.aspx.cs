@@ -832,9 +832,9 @@ namespace EFT_Proj.DDI
                     {
                         int safeSenderNameSize = Convert.ToInt32(Settings.OutSenderName);
                         int safeEmailSize = Convert.ToInt32(Settings.EmailMaxLength);
-                        jSonData.Add("SenderName", response.Name.subStringOurs(response.Name.Length >= safeSenderNameSize ? safeSenderNameSize : response.Name.Length) ?? "");
+                        jSonData.Add("SenderName", response.Name == null ? "" : response.Name.subStringOurs(response.Name.Length >= safeSenderNameSize ? safeSenderNameSize : response.Name.Length) ?? "");
                         jSonData.Add("SenderBalance", response.Balance ?? "N/A");
-                        jSonData.Add("SenderEmail", response.Email.subStringOurs(response.Email.Length >= safeEmailSize ? safeEmailSize : response.Email.Length) ?? "");
+                        jSonData.Add("SenderEmail", response.Email == null ? "" : response.Email.subStringOurs(response.Email.Length >= safeEmailSize ? safeEmailSize : response.Email.Length) ?? "");
                         jSonData.Add("SenderMob", response.MobileNo ?? "");
                     }
                     else
