@@ -141,6 +141,7 @@ namespace EFT_Proj.DDI
         /// </summary>
         protected void DDIItemInsertBtn_Click(object sender, EventArgs e)
         {
+            CheckOperationPermission();
             Dictionary<string, BankDetail> bankDictionary = DALUtilities.GetBankListFromApplication(Application);
             var ownBankRtn = bankDictionary[Settings.GetOwnBank()].RoutingNo;
             var ownBankAcrName = bankDictionary[Settings.GetOwnBank()].ShortName;
