@@ -186,6 +186,8 @@ namespace EFT_Proj.DDI
                 {
                     Dictionary<string,string>edrT24TxDic = new Dictionary<string, string>();
                     Dictionary<long,string> errorDic = new Dictionary<long, string>();
+                    try
+                    {
                     foreach (var item in edrOutList)
                     {
                         var batchOut = batchRepo.GetBatchOutById(item.BatchOutIdFK);
@@ -246,8 +248,8 @@ namespace EFT_Proj.DDI
                         else
                         {
                             // Transaction ids are only collected here and saved in one update
-                            // after the loop. If the loop throws partway, items already posted in
-                            // the CBS get no stored id.
+                            // after the loop. The update also runs if the loop throws partway, so
+                            // items already posted in the CBS keep their stored id.
                             edrT24TxDic.Add(item.EdrOutId.ToString(), cbsResult.T24TxId);
                             var edrExtra = batchRepo.GetEdrOutExtraDataById(item.EdrOutId);
                             // The sender is emailed once per posted item. If there is no extra
@@ -272,9 +274,13 @@ namespace EFT_Proj.DDI
                         }
                     }
 
-                    if (edrT24TxDic.Keys.Count > 0)
+                    }
+                    finally
                     {
-                        batchRepo.UpdateEdrOutCbsTxIdParkingForMultipleItems(edrT24TxDic, false);
+                        if (edrT24TxDic.Keys.Count > 0)
+                        {
+                            batchRepo.UpdateEdrOutCbsTxIdParkingForMultipleItems(edrT24TxDic, false);
+                        }
                     }
                     // The reload shows any per-item errors. Posted items come back with an FtNo
                     // and have their checkbox hidden.
