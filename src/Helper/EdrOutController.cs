@@ -432,6 +432,7 @@ namespace EFT_Proj.Helper
                         }
                         else
                         {
+                            response.Success = false;
                             throw new Exception("Empty Batch Deleted.");
                         }
                     }
