@@ -187,6 +187,8 @@ namespace EFT_Proj.Helper
                     var inCurrency = Convert.ToInt32(currency);
                     var myHOAccount = CommonUtils.GetAccountNumberByCurrency(inCurrency, gl_accounts);
                     bool error_AccToHoParking = false;
+                    try
+                    {
                     foreach (EdrOut edrout in edrOutListArr)
                     {
                         bool is_Debit = DALUtilities.IsDebit(edrout.TransactionCode, HttpContext.Current.Application);
@@ -240,6 +242,12 @@ namespace EFT_Proj.Helper
                             ftTxIds.Add(edrout.TraceNumber, ftresp.T24TxId);
                         }
                     }
+                    }
+                    catch (Exception ex)
+                    {
+                        cbserrmsg += "CBS posting error:: " + ex.Message + ". ";
+                        isError_CbsPosting = true;
+                    }
                     if (isError_CbsPosting || noGl)
                     {
                         foreach (var ftref in ftTxIds)
@@ -248,15 +256,17 @@ namespace EFT_Proj.Helper
                             {
                                 CbsMiddlewareRepository170.SendFtDelRevAuthRequest("D", ftref.Key, myHOAccount.CompanyId, ftref.Value);
                             }
-                            catch (Exception)
-                            { }
+                            catch (Exception ex)
+                            {
+                                cbserrmsg += "Reversal failed for TraceNumber " + ftref.Key + ", T24TxId " + ftref.Value + ":: " + ex.Message + ". ";
+                            }
                         }
                         // clear everything ..
                         _batchRepo.DeleteBatchWithEdrOutItemList(batchId);
                         if (isError_CbsPosting)
-                            throw new Exception("Problem in CBS transection ::: for item number " + (ftTxIds.Count + 1));
+                            throw new Exception("Problem in CBS transection ::: for item number " + (ftTxIds.Count + 1) + " " + cbserrmsg);
                         else
-                            throw new Exception("Gl Account not found ::: for item number " + (ftTxIds.Count + 1));
+                            throw new Exception("Gl Account not found ::: for item number " + (ftTxIds.Count + 1) + " " + cbserrmsg);
                     }
                     _batchRepo.AddMultipleEdrOutExtraDataForMaker(edrOutListArr.Select(x => x.EdrOutId).ToList(), user_id);
                 }
