@@ -344,6 +344,8 @@ namespace EFT_Proj.Inward
 
                     if (sendErrormail)
                     {
+                        _inTrxRepo.AddOrUpdateEdrOutExtraDataById(edfOriginal.EdrOutId, true);
+                        ProcessCBS.Visible = false;
                         ShowMessage(true, "Error: "+ stringMessage);
                         return;
                     }
