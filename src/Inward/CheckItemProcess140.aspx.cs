@@ -286,6 +286,16 @@ namespace EFT_Proj.Inward
                     ShowMessage(true, "Item already marked as Return.");
                     return;
                 }
+                if (!StatusToCheck.Any(x => x == edrIn.Status))
+                {
+                    ShowMessage(true, "Invalid Status of Item. Please refresh the item list.");
+                    return;
+                }
+                if ((ItemType)edrIn.ItemType != ItemType.In)
+                {
+                    ShowMessage(true, "No action allowed for this item.");
+                    return;
+                }
                 if (btn.ID == "Accept")
                 {
                     if (Settings.NeedCBSIntegrationInward)
