@@ -282,6 +282,11 @@ namespace EFT_Proj.Inward
                     ShowMessage(true, "Item already marked as Return.");
                     return;
                 }
+                if (!StatusToCheck.Any((int x) => x == itemIn.Status) || (ItemType)itemIn.ItemType != ItemType.In)
+                {
+                    ShowMessage(true, "Invalid Status of Item. Please refresh the item list.");
+                    return;
+                }
                 if (tkrDecision.ID == "Accept")
                 {
                     _inTrxRepo.UpdateEdrStatus(itemIn, EFTInStatus.InwardMakerAccepted);
