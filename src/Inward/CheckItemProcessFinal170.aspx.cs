@@ -308,6 +308,10 @@ namespace EFT_Proj.Inward
 						ShowMessage(true, "Item already marked as Return.");
 						return;
 					}
+					if (!StatusToCheck.Any(x => x == edrItem.Status)) {
+						ShowMessage(true, "Invalid Status of Item. Please refresh the item list.");
+						return;
+					}
 					if (submitButton.ID == "Accept") {
 						// Accepting an item that was reprocessed in OB does not post anything to
 						// the core banking system; it only sends the item back to the maker as
