@@ -47,12 +47,25 @@ namespace EFT_Proj.Inward
                     return true;
                 }
                 error = "Error. No File or FTP Connection Error.";
+                MoveBackToOutgoing(filename, pathOutReturn, pathComplete);
                 return false;
             }
             catch (Exception e)
             {
                 error = e.Message;
+                MoveBackToOutgoing(filename, pathOutReturn, pathComplete);
                 return false;
+            }
+        }
+
+        private static void MoveBackToOutgoing(string filename, string pathOutReturn, string pathComplete)
+        {
+            try
+            {
+                File.Move(pathOutReturn + pathComplete + filename, pathOutReturn + filename);
+            }
+            catch
+            {
             }
         }
     }
