@@ -171,7 +171,7 @@ namespace EFT_Proj.Inward
                 {
                     var thisAllItems = allItems.Where(i => i.RoutingNumber == item && i.ReceivingBankRt != item);
                     if(thisAllItems.Any()) 
-                        GenerateMergedAdviceForZone(thisAllItems, dateFormatted, settDate, txtPrefix.Text);
+                        GenerateMergedAdviceForZone(thisAllItems, dateFormatted, settDate, txtPrefix.Text + res++);
                 }
             }
             catch (Exception ex)
