@@ -172,7 +172,7 @@ namespace EFT_Proj.Inward
             List<ReportParameter> reportParameters = new List<ReportParameter>
                 {
                     new ReportParameter("Bank", Settings.OwnBankName.ToUpper()),
-                    new ReportParameter("Branch", Session["branch_name"].ToString()),
+                    new ReportParameter("Branch", ddlBranch.SelectedItem.Text),
                     new ReportParameter("ReportName", reportName),
                     new ReportParameter("Date", String.Format("{0:dd-MMM-yyyy}", settDate)),
                     new ReportParameter("Contact", Settings.ContactPdf)
@@ -423,9 +423,8 @@ namespace EFT_Proj.Inward
                     ShowMessage(true, "GLAccount not found for " + br.NameStr);
                     return;
                 }
-                // A null NetAmount compares unequal to 0 and would reach .Value; zero-net branches
-                // are skipped.
-                if (br.NetAmount != 0)
+                // Branches with a null or zero NetAmount are skipped.
+                if (br.NetAmount != null && br.NetAmount != 0)
                 {
                     csv += string.Format("{0},{1},{2},{3},{3}\r\n",
                     br.NetAmount > 0 ? Settings.HOGLAccBdt : br.GlAcc,
