@@ -122,9 +122,14 @@ namespace EFT_Proj.Inward
 
             try
             {
-                builder.CreateNOCFromEdrInItem(time, modifier, returnEdrId, pathOutReturn + filename, txrepo);
+                if (!builder.CreateNOCFromEdrInItem(time, modifier, returnEdrId, pathOutReturn + filename, txrepo))
+                    throw new Exception("XML not generated");
                 var error = "";
-                UploadFile(filename, out error);
+                if (!UploadFile(filename, out error))
+                {
+                    ShowMessage(true, "Error Sending File: " + error);
+                    return false;
+                }
                 ShowMessage(true, "Successfully Created and Sent: " + filename);
                 return true;
             }
