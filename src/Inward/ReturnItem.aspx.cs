@@ -80,12 +80,12 @@ namespace EFT_Proj.Inward
         }
         /// <summary>
         /// This casts the DataSource that the load methods just bound, so it must run after
-        /// Initiate in the same request and will fail if a grid was not bound.
+        /// Initiate in the same request, and counts a grid that was not bound as zero.
         /// </summary>
         private void ShowItemCount()
         {
-            int count1 = ((IEnumerable<EdrBatchIn>)gridviewTxList.DataSource).Count();
-            int count2 = ((IEnumerable<EdrBatchIn>)gridviewSent.DataSource).Count();
+            int count1 = gridviewTxList.DataSource == null ? 0 : ((IEnumerable<EdrBatchIn>)gridviewTxList.DataSource).Count();
+            int count2 = gridviewSent.DataSource == null ? 0 : ((IEnumerable<EdrBatchIn>)gridviewSent.DataSource).Count();
             this.ShowMessage(true, "Items: " + count1 + ". Sent: " + count2);
         }
         /// <summary>
@@ -238,8 +238,8 @@ namespace EFT_Proj.Inward
             }
         }
         /// <summary>
-        /// Status changes to sent only when the upload succeeds, yet the success message and true
-        /// are returned even if the upload failed.
+        /// Status changes to sent only when the upload succeeds, and a failed upload shows the
+        /// error and returns false.
         /// </summary>
         private bool GenerateReturnXml(string time, string modifier, long returnEdrId, string filename)
         {
@@ -251,8 +251,9 @@ namespace EFT_Proj.Inward
                     throw new Exception("XML not generated");
                 string Error;
                 bool success = UploadFile(filename, out Error);
-                if (success)
-                    txrepo.UpdateEdrInReturnStatus(returnEdrId, EFTInStatus.ReturnXmlFileSent);
+                if (!success)
+                    throw new Exception(Error);
+                txrepo.UpdateEdrInReturnStatus(returnEdrId, EFTInStatus.ReturnXmlFileSent);
                 ShowMessage(true, "Successfully Created and Sent: " + filename);
                 return true;
             }
@@ -360,11 +361,13 @@ namespace EFT_Proj.Inward
             XMLNoCBuilder xmlbuilder = new XMLNoCBuilder();
             try
             {
-                // The builder's result is not checked; only an exception counts as failure, and
-                // the upload result is also ignored.
-                xmlbuilder.CreateNOCFromEdrInItem(time,modifier, returnEdrId, pathOutReturn + filename, txrepo);
+                // A false result from the builder or the upload counts as failure, as does an
+                // exception.
+                if (!xmlbuilder.CreateNOCFromEdrInItem(time,modifier, returnEdrId, pathOutReturn + filename, txrepo))
+                    throw new Exception("XML not generated");
                 string Error;
-                UploadFile(filename, out Error);
+                if (!UploadFile(filename, out Error))
+                    throw new Exception(Error);
                 ShowMessage(true, "Successfully Created and Sent: " + filename);
                 return true;
             }
