@@ -75,6 +75,8 @@ namespace EFT_Proj.Message
             else
             {
                 lbMessageInfo.Text = "";
+                gvbatch.DataSource = null;
+                gvbatch.DataBind();
             }
         }
 
