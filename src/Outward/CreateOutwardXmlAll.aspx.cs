@@ -96,22 +96,20 @@ namespace EFT_Proj.Outward
                         return false;
                     }
                 }
-                try
-                {
-                    File.Move(pathOutward + filename, pathOutward + pathComplete + filename);
-                }
-                catch
-                {
-                    error = "Could not move to Complete Folder - " + filename;
-                    return false;
-                }
-
-
                 var ftp = new FTP(DALSettings.FTP_ftp + ip + ftpUploadPathOut, name, pass);
-                var fi = (pathOutward + pathComplete).getFileInfo(filename);
+                var fi = pathOutward.getFileInfo(filename);
                 var success = ftp.UploadFile(fi);
                 if (success)
                 {
+                    try
+                    {
+                        File.Move(pathOutward + filename, pathOutward + pathComplete + filename);
+                    }
+                    catch
+                    {
+                        error = "Could not move to Complete Folder - " + filename;
+                        return false;
+                    }
                     error = "Successfully Sent " + filename;
                     return true;
                 }
