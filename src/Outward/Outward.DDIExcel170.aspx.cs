@@ -224,7 +224,7 @@ namespace EFT_Proj.Outward
                 List<EdrOutExcel> excelItemList = new List<EdrOutExcel>();
 
                 FileUploadExcel.SaveAs(Path.Combine(pathExcel, FileUploadExcel.FileName));
-                err = err + "File name: " + FileUploadExcel.PostedFile.FileName + ". ";
+                err = err + "File name: " + HttpUtility.HtmlEncode(FileUploadExcel.PostedFile.FileName) + ". ";
                 if (FileUploadExcel.FileName.ToLower().EndsWith(".xls"))
                 {
                     string FilePath;
@@ -413,7 +413,7 @@ namespace EFT_Proj.Outward
 
                             string routing = reciBankRouting.PadLeft(9, '0');
                             if (!DALUtilities.VerifyCheckDigit(routing))
-                            { throw new Exception(string.Format("Check Digit Mismatch for <i>Routing no</i>:<b>{0}</b>", routing)); }
+                            { throw new Exception(string.Format("Check Digit Mismatch for <i>Routing no</i>:<b>{0}</b>", HttpUtility.HtmlEncode(routing))); }
 
 
                             if (routing.StartsWith(Settings.GetOwnBank()))
