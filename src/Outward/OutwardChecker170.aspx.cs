@@ -99,6 +99,9 @@ namespace EFT_Proj.Outward
                 var hdEdrIDField = ((HiddenField)(btnDelete.Parent.FindControl("hdEdrOutId")));
                 var edrId = Convert.ToInt64(hdEdrIDField.Value);
                 var item = batchRepo.GetEdrOutById(edrId);
+                var lockedBatch = batchRepo.GetLockedOutBatchWithStatus(UserName, BatchOutStatus.CheckerReady);
+                if (item != null && (lockedBatch == null || item.BatchOutIdFK != lockedBatch.BatchOutId))
+                    item = null;
                 if (item != null)
                 {
                     if (item.Status == 22)
