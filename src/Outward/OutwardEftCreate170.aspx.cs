@@ -857,9 +857,9 @@ namespace EFT_Proj.Outward
                     {
                         int senderNameLength = Convert.ToInt32(Settings.OutSenderName);
                         int emailLength = Convert.ToInt32(Settings.EmailMaxLength);
-                        dicInfo.Add("SenderName", accResponse.Name.subStringOurs(accResponse.Name.Length >= senderNameLength ? accResponse.Name.Length : senderNameLength) ?? "");
+                        dicInfo.Add("SenderName", accResponse.Name == null ? "" : (accResponse.Name.subStringOurs(accResponse.Name.Length >= senderNameLength ? senderNameLength : accResponse.Name.Length) ?? ""));
                         dicInfo.Add("SenderBalance", accResponse.Balance == null ? "N/A" : accResponse.Balance);
-                        dicInfo.Add("SenderEmail", accResponse.Email.subStringOurs(accResponse.Email.Length >= emailLength ? accResponse.Email.Length : emailLength) ?? "");
+                        dicInfo.Add("SenderEmail", accResponse.Email == null ? "" : (accResponse.Email.subStringOurs(accResponse.Email.Length >= emailLength ? emailLength : accResponse.Email.Length) ?? ""));
                         dicInfo.Add("SenderMob", accResponse.MobileNo ?? "");
                     }
                     else
