@@ -764,7 +764,7 @@ namespace EFT_Proj.Outward
                         if(!isGlAccountValid)
                         {
                             isGlAccountValid = true;
-                            if (String.IsNullOrEmpty(glAccount.GlAccountNumber))
+                            if (glAccount == null || String.IsNullOrEmpty(glAccount.GlAccountNumber))
                             {
                                 batchRepo.DeleteEdrOutListAndBatch(batchOut, edrOutListAdded);
                                 errorMessage = "No Gl Account found for CBS.";
@@ -793,6 +793,8 @@ namespace EFT_Proj.Outward
                             request.IssuingOrPresentingBankName = item.RecvBankName;
                             request.SettlementDateTime = item.SettlementDate;
                             var response = CbsMiddlewareRepository.SendFtRequest(request);
+                            if (response == null || String.IsNullOrEmpty(response.CbsFtNo))
+                                throw new Exception("Fund transfer was not completed.");
                             tracerIds.Add(item.EdrOutId.ToString());
                         }
                         catch (Exception ex)
