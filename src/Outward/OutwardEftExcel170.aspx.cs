@@ -577,13 +577,13 @@ namespace EFT_Proj.Outward
                                         throw new Exception("Sender Account is empty");
                                     }
                                     col++;
-                                    string sEmail = dr[10].ToString().subStringOurs(Convert.ToInt32(Settings.OutSenderAcc));
+                                    string sEmail = dr[10].ToString().subStringOurs(Convert.ToInt32(Settings.EmailMaxLength));
                                     if (!string.IsNullOrEmpty(sEmail) && !IsValidEmail(sEmail))
                                     {
                                         throw new Exception("Invalid Sender Email address");
                                     }
                                     col++;
-                                    string rEmail = dr[11].ToString().subStringOurs(Convert.ToInt32(Settings.OutSenderAcc));
+                                    string rEmail = dr[11].ToString().subStringOurs(Convert.ToInt32(Settings.EmailMaxLength));
                                     if (!string.IsNullOrEmpty(rEmail) && !IsValidEmail(rEmail))
                                     {
                                         throw new Exception("Invalid Receiver Email address");
