@@ -451,6 +451,7 @@ namespace EFT_Proj.Outward
                 if (string.IsNullOrWhiteSpace(tbDescription.Text)) throw new Exception("Mandatory Field Missing: Company Description");
 
                 var batchout = batchRepo.GetBatchOutById(getBatchIDFromLabel());
+                if (batchout == null || !IsInLockedBatch(batchout.BatchOutId)) throw new Exception("Batch not found in the locked batch.");
                 batchout.CompanyEntryDesc = tbDescription.Text;
                 batchout.CompanyDiscretionaryData = tbDiscData.Text;
                 batchRepo.SaveChanges();
