@@ -73,6 +73,13 @@ namespace EFT_Proj.Outward
                 var filldId = (HiddenField)lb.Parent.FindControl("hdEdrOutId");
 
                 var edrOutid = Convert.ToInt64(filldId.Value);
+                var lockedBatch = batchRepo.GetLockedOutBatchWithStatus(UserName, BatchOutStatus.MakerRemake);
+                var edrOutItem = batchRepo.GetEdrOutById(edrOutid);
+                if (lockedBatch == null || edrOutItem == null || edrOutItem.BatchOut == null || edrOutItem.BatchOut.BatchOutId != lockedBatch.BatchOutId)
+                {
+                    ShowMessage(true, "Item not found in the locked batch.");
+                    return;
+                }
                 FillItemDetails(edrOutid);
             }
             catch (Exception ex)
@@ -393,7 +400,9 @@ namespace EFT_Proj.Outward
             edrOut.ReceiverName = tbRcvName.Text;
             // "Sender " + sender name + ": " + payment info is cut to 80 characters. A long sender
             // name leaves less room for the user's text.
-            var payInfo = ("Sender " + edrOut.SenderName + ": " + tbPaymentInfo.Text).subStringOurs(80);
+            var senderPrefix = "Sender " + edrOut.SenderName + ": ";
+            var userPayInfo = tbPaymentInfo.Text.StartsWith(senderPrefix) ? tbPaymentInfo.Text.Substring(senderPrefix.Length) : tbPaymentInfo.Text;
+            var payInfo = (senderPrefix + userPayInfo).subStringOurs(80);
             edrOut.PaymentInfo = payInfo;
             edrOut.CreationDate = DateTime.Now;
             edrOut.TraceNumber = batchRepo.GetTraceNumber();

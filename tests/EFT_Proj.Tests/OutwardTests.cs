@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -153,13 +154,18 @@ namespace EFT_Proj.Tests
             var id = CloseBatch(b);
             var c = Lock("checker1", "checker123", "Outward/OutwardChecker170.aspx", id).Click(">" + receiver + "<", "Remake");
             Assert.Contains("Status Updated to MakerRemake", Message(c));
-            c.Post(M + "ButtonYes", "Yes");
+            c.Click(">" + receiver + " Two<", "Remake").Post(M + "ButtonYes", "Yes");
             Assert.Equal("11|0", Browser.Sql("SELECT Status, Locked FROM BatchOut WHERE BatchOutId = " + id + ";"));
 
             var m = new Browser().SignIn("maker1", "maker123").Get("Outward/OutwardRemake170.aspx").Click("hdBatchID\" value=\"" + id + "\"", "Lock");
             m.Click(">" + receiver + "<", "Edit");
             m.Post(M + "tbAmount", "1600", M + "tbPaymentInfo", "Dec salary", M + "btUpdateItem", "Update");
             Assert.Equal("Item Information Updated Successfully.", Message(m));
+            // Saved again as the page shows it, the payment info keeps its one sender prefix.
+            var shown = WebUtility.HtmlDecode(Regex.Match(m.Click(">" + receiver + " Two<", "Edit").Html, "value=\"([^\"]*)\" name=\"" + Regex.Escape(M) + "tbPaymentInfo\"").Groups[1].Value);
+            Assert.StartsWith("Sender ", shown);
+            m.Post(M + "tbPaymentInfo", shown, M + "btUpdateItem", "Update");
+            Assert.Equal(shown, Browser.Sql("SELECT PaymentInfo FROM EdrOut WHERE BatchOutIdFK = " + id + " AND AmountCr = 400;"));
             m.Post(M + "ButtonUpdateBatch", "Finalize").Post(M + "ButtonYes", "Yes");
             Assert.Equal("Success: CheckerReady", Message(m));
 
