@@ -17,18 +17,17 @@ namespace EFT_Proj.Outward
         private OutwardTransRepo outRepo;
         private readonly BranchRepo branchRepo;
         /// <summary>
-        /// These paths and FTP credentials are static, so they are shared by every request and
-        /// user. They are filled only on a first page load, and every later post back relies on
-        /// them.
+        /// These paths and FTP credentials belong to this request. They are loaded on every
+        /// page load, first load and post back alike.
         /// </summary>
-        private static string pathOutward = "";
-        private static string pathOutReturn = "";
-        private static string pathComplete = "";
-        private static string ip = "";
-        private static string name = "";
-        private static string pass = "";
-        private static string ftpUploadPathOut = "";
-        private static string unused = "";
+        private string pathOutward = "";
+        private string pathOutReturn = "";
+        private string pathComplete = "";
+        private string ip = "";
+        private string name = "";
+        private string pass = "";
+        private string ftpUploadPathOut = "";
+        private string unused = "";
 
         protected CreateOutwardXml()
         {
@@ -38,13 +37,14 @@ namespace EFT_Proj.Outward
 
         protected void Page_Load(object sender, EventArgs e)
         {
+            SettingsRepository repo = new SettingsRepository() {DB = batchRepo.DB};
+            bool pathsLoaded = repo.getFtpSettings(ref ip, ref name, ref pass, ref ftpUploadPathOut, ref unused) &&
+                               repo.getLocalPaths(ref pathOutward, ref pathOutReturn, ref pathComplete);
             if (!IsPostBack)
             {
-                SettingsRepository repo = new SettingsRepository() {DB = batchRepo.DB};
                 // The FTP and local path settings must both load. If either fails, the grid is
                 // never bound and the page shows only the error.
-                if (!repo.getFtpSettings(ref ip, ref name, ref pass, ref ftpUploadPathOut, ref unused) ||
-                    !repo.getLocalPaths(ref pathOutward, ref pathOutReturn, ref pathComplete))
+                if (!pathsLoaded)
                 {
                     ShowMessage(true, "Path Loading Error.");
                     return;
@@ -204,8 +204,9 @@ namespace EFT_Proj.Outward
                 }
 
                 CheckOutFolder();
-            } catch (Exception)
+            } catch (Exception ex)
             {
+                ShowMessage(true, "Fatal: " + ex.Message);
             }
         }
 
@@ -244,8 +245,7 @@ namespace EFT_Proj.Outward
                 try
                 {
                     // The file is moved to the complete folder before uploading. If the upload
-                    // then fails, the file no longer counts as in the out folder, the grid shows
-                    // "Sent", and a retry reports "Already Sent".
+                    // then fails, it is moved back to the out folder so it can be sent again.
                     File.Move(pathOutward + filename, pathOutward + pathComplete + filename);
                 }
                 catch
@@ -254,9 +254,20 @@ namespace EFT_Proj.Outward
                     return false;
                 }
                 //Upload to FTP
-                FTP u1 = new FTP(DALSettings.FTP_ftp + ip + ftpUploadPathOut, name, pass);
-                FileInfo fi = FileUtil.getFileInfo(pathOutward + pathComplete, filename);
-                bool isUploaded = u1.UploadFile(fi);
+                bool isUploaded = false;
+                try
+                {
+                    FTP u1 = new FTP(DALSettings.FTP_ftp + ip + ftpUploadPathOut, name, pass);
+                    FileInfo fi = FileUtil.getFileInfo(pathOutward + pathComplete, filename);
+                    isUploaded = u1.UploadFile(fi);
+                }
+                finally
+                {
+                    if (isUploaded == false)
+                    {
+                        File.Move(pathOutward + pathComplete + filename, pathOutward + filename);
+                    }
+                }
 
                 if (isUploaded == true)
                 {
