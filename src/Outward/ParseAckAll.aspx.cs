@@ -16,8 +16,8 @@ namespace EFT_Proj.Outward
         private BatchRepository batchRepo = new BatchRepository();
         private InTransactionRepo inRepo;
         /// <summary>
-        /// These paths are static and so shared by all requests and users. They are filled only on
-        /// the first load and kept in later postbacks.
+        /// These paths are static and so shared by all requests and users. They are filled on
+        /// every load, postbacks included.
         /// </summary>
         private static string pathOutward = "";
         private static string pathOutReturn = "";
@@ -32,10 +32,11 @@ namespace EFT_Proj.Outward
 
         protected void Page_Load(object sender, EventArgs e)
         {
+            var sRepo = new SettingsRepository() { DB = batchRepo.DB };
+            bool pathsLoaded = sRepo.getLocalPaths(ref pathOutward, ref pathOutReturn, ref pathComplete);
             if (!IsPostBack)
             {
-                var sRepo = new SettingsRepository() { DB = batchRepo.DB };
-                if (!sRepo.getLocalPaths(ref pathOutward, ref pathOutReturn, ref pathComplete))
+                if (!pathsLoaded)
                 {
                     ShowMessage(true, "Configuration Loading Error.");
                     return;
