@@ -154,9 +154,9 @@ namespace EFT_Proj.Utilities
             else {
                string subst = st.Trim();
                 if (subst.Length <= len) {
-                    return st;
+                    return subst;
                 }
-                return st.Substring(0,len).Trim();
+                return subst.Substring(0,len).Trim();
             }
         }
 
