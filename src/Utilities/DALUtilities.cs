@@ -514,6 +514,8 @@ namespace EFT_Proj.Utilities
         {
             try
             {
+                if (string.IsNullOrEmpty(password))
+                    return new ResultBase { ErrorCode = ErrorCode.Exception, ErrorMessage = "Password is required.", IsError = true };
                 using (var connection = new LdapConnection(ipAndPort))
                 {
                     connection.AuthType = AuthType.Basic;
