@@ -112,7 +112,12 @@ namespace EFT_Proj.Utilities
             byte[] plainTextBytes = new byte[cipherTextBytes.Length];
 
             // Start decrypting.
-            int decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
+            int decryptedByteCount = 0;
+            int bytesRead;
+            while ((bytesRead = cryptoStream.Read(plainTextBytes, decryptedByteCount, plainTextBytes.Length - decryptedByteCount)) > 0)
+            {
+                decryptedByteCount += bytesRead;
+            }
             byte[] plainTextBytes2 = new byte[decryptedByteCount];
             // Close both streams.
             memoryStream.Close();
