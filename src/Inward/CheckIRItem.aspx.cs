@@ -114,7 +114,8 @@ namespace EFT_Proj.Inward
             {
                 xMLBuilderReturn.CreateOutDisReturnXmlFromReturnItems(time, modifier, returnEdrId, pathOutReturn + filename, txrepo);
                 string strstatus = "";
-                FtpUtility.UploadFile(filename, pathOutReturn, pathComplete, ip, ftpUploadPathOutReturn, name, pass, out strstatus);
+                if (!FtpUtility.UploadFile(filename, pathOutReturn, pathComplete, ip, ftpUploadPathOutReturn, name, pass, out strstatus))
+                    throw new Exception(strstatus);
                 ShowMessage(true, "Successfully Created and Sent: " + filename);
                 return true;
             }

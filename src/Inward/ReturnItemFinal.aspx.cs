@@ -281,15 +281,16 @@ namespace EFT_Proj.Inward
             Builder.XMLBuilderReturn returnXmlBuilder = new Builder.XMLBuilderReturn();
             try
             {
-                returnXmlBuilder.CreateReturnXmlFromReturnItem(time, modifier, returnEdrId, 
-                        pathOutReturn + filename, txrepo);
+                if (!returnXmlBuilder.CreateReturnXmlFromReturnItem(time, modifier, returnEdrId, 
+                        pathOutReturn + filename, txrepo))
+                    throw new Exception("XML not generated");
 
                 string param = "";
-                // The success message appears even when the move or the FTP transfer failed, and
-                // only exceptions from building the file report an error. A return that was sent
-                // is marked sent, with its original item.
-                if (UploadFile(filename, out param))
-                    txrepo.UpdateEdrInReturnStatus(returnEdrId, EFTInStatus.ReturnXmlFileSent);
+                // A failed move or FTP transfer shows the error. A return that was sent is marked
+                // sent, with its original item.
+                if (!UploadFile(filename, out param))
+                    throw new Exception(param);
+                txrepo.UpdateEdrInReturnStatus(returnEdrId, EFTInStatus.ReturnXmlFileSent);
 
                 ShowMessage(true, "Successfully Created and Sent: " + filename);
                 return true;
@@ -402,12 +403,14 @@ namespace EFT_Proj.Inward
             Builder.XMLNoCBuilder returnXmlBuilder = new Builder.XMLNoCBuilder();
             try
             {
-                returnXmlBuilder.CreateNOCFromEdrInItem(time, modifier, returnEdrId,
-                        pathOutReturn + filename, txrepo);
+                if (!returnXmlBuilder.CreateNOCFromEdrInItem(time, modifier, returnEdrId,
+                        pathOutReturn + filename, txrepo))
+                    throw new Exception("XML not generated");
 
                 string param = "";
-                // As with returns, an upload failure still ends with the success message.
-                UploadFile(filename, out param);
+                // As with returns, an upload failure shows the error.
+                if (!UploadFile(filename, out param))
+                    throw new Exception(param);
 
                 ShowMessage(true, "Successfully Created and Sent: " + filename);
                 return true;
