@@ -901,7 +901,7 @@ namespace EFT_Proj.Outward
                     if (request != null)
                     {
                         var customerNameMinLength = Convert.ToInt32(Settings.OutSenderName);
-                        var customerName = request.AccountHolderName.subStringOurs(request.AccountHolderName.Length >= customerNameMinLength ? request.AccountHolderName.Length : customerNameMinLength);
+                        var customerName = request.AccountHolderName.subStringOurs(request.AccountHolderName.Length >= customerNameMinLength ? customerNameMinLength : request.AccountHolderName.Length);
                         retObj.Add("SenderName", customerName?? "");
                         retObj.Add("SenderBalance", request.AccountBalance);
                     }
