@@ -137,6 +137,7 @@ namespace EFT_Proj.DDI {
         }
 
         protected void ButtonYes_Click(object sender, EventArgs e) {
+            CheckOperationPermission();
             long batchid = Convert.ToInt64(LabelBatchID.Text);
             string error = "";
             batchRepo.FinalizeCheckerBatchDDI170(batchid, UserId, out error);

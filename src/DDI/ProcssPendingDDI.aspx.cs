@@ -177,6 +177,7 @@ namespace EFT_Proj.DDI
         /// </summary>
         protected void CallCbsForEdrItems_Click(object sender, EventArgs e)
         {
+            CheckOperationPermission();
             var cbsForEdrList = GetCbsForEdrList();
             if (cbsForEdrList.Count > 0)
             {

@@ -688,6 +688,7 @@ namespace EFT_Proj.Outward
         #region grid common
         protected void ButtonYes_Click(object sender, EventArgs e)
         {
+            CheckOperationPermission();
             if (!ValidateBatch())
                 return;
 

@@ -165,6 +165,7 @@ namespace EFT_Proj.Outward
 
         protected void ButtonYes_Click(object sender, EventArgs e)
         {
+            CheckOperationPermission();
             var batchOutId = Convert.ToInt64(LabelBatchID.Text);
             var message = "";
             var bankList = DALUtilities.GetBankListFromApplication(Application);

@@ -305,6 +305,7 @@ namespace EFT_Proj.Outward
         // Finalize batch with above action (when Checker accepts the batch)
         protected void ButtonYes_Click(object sender, EventArgs e)
         {
+            CheckOperationPermission();
             long batchId = Convert.ToInt64(LabelBatchID.Text);
             string _error = "";
 

@@ -659,6 +659,7 @@ namespace EFT_Proj.Outward
 
         protected void ButtonYes_Click(object sender, EventArgs e)
         {
+            CheckOperationPermission();
             if (!ValidateBatch())
             {
                 return;
