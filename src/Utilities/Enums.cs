@@ -9,7 +9,7 @@ namespace EFT_Proj.Utilities
         InwardMakerReturned = 14, // CheckItemProcessFinal acts on 14, CheckItemFinal lists InwardMakerReturned
         NOCSentToChecker = InwardMakerReturned, // CheckItemProcessFinal140 acts on the pair CheckItemFinal140 lists
         InwardMakerRejected = InwardMakerReturned, // counted as "returned" by the maker bulk pages
-        OBReturnReprocessedInOB = InwardMakerReturned, // accept logs "marker returned item marked as new", as CheckItemFinal.2 does
+        OBReturnReprocessedInOB = InwardMakerReturned, // accept logs "marker returned item marked as new", as CheckItemFinal170 does
         BatchResponseAccepted = 15,
         InwardNoCReady = 16,
         Checker_NoC_Generated = InwardNoCReady, // NoCProcess writes it, NOC.aspx lists InwardNoCReady
@@ -67,7 +67,7 @@ namespace EFT_Proj.Utilities
         IRNew = Unprocessed, // CheckIRItem lists IRNew, CheckIRItemProcess wants Unprocessed
         MakerNew = 1,
         Finalized = 2, // remake edit: OutwardRemake writes 2, OutwardRemake170 Finalized
-        MakerRemake = 3, // BatchRepository.cs tests 3 where BatchRepository.2.cs tests MakerRemake
+        MakerRemake = 3, // BatchRepository.cs tests 3 where BatchRepository.FinalizeAndItems.cs tests MakerRemake
         Remake = MakerRemake,
         IRDoshonored = 4,
         ATTEMTPED_OUTWARD_DISHONOR = 5,

@@ -1,6 +1,0 @@
-namespace EFT_Proj.DAL.Repo
-{
-    public partial class ReportRepository : RepositoryBase
-    {
-    }
-}
