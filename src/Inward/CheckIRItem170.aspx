@@ -1,4 +1,4 @@
-<%@ Page Title="Inward Return Items" Language="C#" MasterPageFile="~/SiteMaster.master" AutoEventWireup="true" CodeBehind="CheckIRItem.170.aspx.cs" Inherits="EFT_Proj.Inward.CheckIRItem170" %>
+<%@ Page Title="Inward Return Items" Language="C#" MasterPageFile="~/SiteMaster.master" AutoEventWireup="true" CodeBehind="CheckIRItem170.aspx.cs" Inherits="EFT_Proj.Inward.CheckIRItem170" %>
 <asp:Content ID="MainBody" ContentPlaceHolderID="MainContent" runat="server">
     <asp:ScriptManager ID="ScriptManager1" runat="server" EnablePartialRendering="false" />
     <h2>Inward return items</h2>

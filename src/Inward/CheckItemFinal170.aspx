@@ -1,4 +1,4 @@
-<%@ Page Title="Inward Checker" Language="C#" MasterPageFile="~/SiteMaster.master" AutoEventWireup="true" EnableEventValidation="false" CodeBehind="CheckItemFinal.2.aspx.cs" Inherits="EFT_Proj.Inward.CheckItemFinal170" %>
+<%@ Page Title="Inward Checker" Language="C#" MasterPageFile="~/SiteMaster.master" AutoEventWireup="true" EnableEventValidation="false" CodeBehind="CheckItemFinal170.aspx.cs" Inherits="EFT_Proj.Inward.CheckItemFinal170" %>
 <asp:Content ID="MainBody" ContentPlaceHolderID="MainContent" runat="server">
     <asp:ScriptManager ID="ScriptManager1" runat="server" EnablePartialRendering="false" />
     <h2>Inward checker</h2>
