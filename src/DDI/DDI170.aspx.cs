@@ -218,7 +218,7 @@ namespace EFT_Proj.DDI {
             dDIOut.AdrCount = addendaCount;
             dDIOut.AdrIndicator = addendaIndicator;
 
-            dDIOut.Status = 101;
+            dDIOut.Status = (int)DDIOutStatus.MakerNew;
 
             dDIOut.TransactionCode = Convert.ToInt32(ddlTransectionType.SelectedValue);
             dDIOut.ReceiverId = tbRcvId.Text;
@@ -226,7 +226,7 @@ namespace EFT_Proj.DDI {
             dDIOut.PaymentInfo = tbPaymentInfo.Text;
             dDIOut.ReceiverEmail = tbRcvEmail.Text;
             dDIOut.SenderEmail = tbSenderEmail.Text;
-            dDIOut.DDIBatchOut.Status = 103;
+            dDIOut.DDIBatchOut.Status = (int)DDIBatchOutStatus.CheckerReady;
             batchRepo.SaveChanges();
             ShowMessage(true, "Sent to Checker for authorization.");
         }
@@ -283,7 +283,7 @@ namespace EFT_Proj.DDI {
                 DDIBatchOut batch = (DDIBatchOut)batchRepo.GetDDIBatchOutById(getBatchIDFromLabel());
                 batch.CompanyEntryDesc = tbDescription.Text;
                 batch.CompanyDiscretionaryData = tbDiscData.Text;
-                batch.Status = 103;
+                batch.Status = (int)DDIBatchOutStatus.CheckerReady;
                 batchRepo.SaveChanges();
                 ShowMessage(true, "Sent to Checker for authorization.");
             } catch (Exception ex) {
@@ -310,8 +310,8 @@ namespace EFT_Proj.DDI {
                 DDIOut dDIOut = batchRepo.GetDDIOutById(itemid);
                 if (dDIOut != null && dDIOut.DDIBatchOutIdFK == getBatchIDFromLabel()) {
                     long batchid = dDIOut.DDIBatchOutIdFK;
-                    dDIOut.Status = 101;
-                    dDIOut.DDIBatchOut.Status = 103;
+                    dDIOut.Status = (int)DDIOutStatus.MakerNew;
+                    dDIOut.DDIBatchOut.Status = (int)DDIBatchOutStatus.CheckerReady;
                     batchRepo.SaveChanges();
                     LoadItems(batchid.ToString());
                     ShowMessage(true, "Sent to Checker for authorization.");

@@ -67,7 +67,7 @@ namespace EFT_Proj.Utilities
         IRNew = Unprocessed, // CheckIRItem lists IRNew, CheckIRItemProcess wants Unprocessed
         MakerNew = 1,
         Finalized = 2, // remake edit: OutwardRemake writes 2, OutwardRemake170 Finalized
-        MakerRemake = 3, // BatchRepository.cs tests 3 where BatchRepository.FinalizeAndItems.cs tests MakerRemake
+        MakerRemake = 3,
         Remake = MakerRemake,
         IRDoshonored = 4,
         ATTEMTPED_OUTWARD_DISHONOR = 5,
@@ -90,7 +90,7 @@ namespace EFT_Proj.Utilities
     // DDIOut.Status (values > 100)
     public enum DDIOutStatus
     {
-        MakerNew = 101, // DDI170 writes 101
+        MakerNew = 101,
         MakerRemake = 102,
         CheckerRemake = MakerRemake, // DDI171 marks MakerRemake, FinalizeCheckerBatchDDI170 tests CheckerRemake
         Out_Process = 104,
@@ -101,7 +101,7 @@ namespace EFT_Proj.Utilities
     {
         MakerNew = 101,
         MakerRemake = 102,
-        CheckerReady = 103, // DDI170 writes 103: "Sent to Checker for authorization"
+        CheckerReady = 103, // DDI170: "Sent to Checker for authorization"
         Batchprocessed = CheckerReady, // CloseOutwardBatchDDI170: "status 103 (processed)"
         ReadyForTransaction = 104, // Report.aspx passes 104 to the mandate-setup report
     }

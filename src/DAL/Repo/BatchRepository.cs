@@ -338,9 +338,9 @@ namespace EFT_Proj.DAL.Repo
                     return true; // This batch is deleted
                 }
                 var batch = GetBatchOutById(batchid);
-                if (items.Where(i => i.Status == 3).Count() > 0)
+                if (items.Where(i => i.Status == (int)EDROutStatus.MakerRemake).Count() > 0)
                 {
-                    batch.Status = 11; // BatchOutStatus.MakerRemake;
+                    batch.Status = (int)BatchOutStatus.MakerRemake;
                     batch.Locked = false;
                     error += BatchOutStatus.MakerRemake.ToString();
                 }
