@@ -19,11 +19,11 @@ namespace EFT_Proj.Message
         string pathOutReturn = "";
         string pathComplete = "";
         string pathExcel = "";
-        string rooot;
+        string siteRoot;
         public ViewMessage()
         {
             branchRepository = new BranchRepo() { DB = messRepo.DB };
-            rooot = Server.MapPath("~");
+            siteRoot = Server.MapPath("~");
             if (!new SettingsRepository() { DB = messRepo.DB }.getLocalPaths(ref pathOutward, ref pathOutReturn, ref pathComplete))
             {
                 lbMessageInfo.Text = "Path Loading Error.";
@@ -92,7 +92,7 @@ namespace EFT_Proj.Message
                 if (!File.Exists(pathFile))
                     File.WriteAllText(pathFile, messageBody);
                 HyperLink hpSaveMessage = (HyperLink)e.Row.FindControl("hpSaveMessage");
-                hpSaveMessage.NavigateUrl = "/" + pathFile.Replace(rooot, "").Replace("\\","/");
+                hpSaveMessage.NavigateUrl = "/" + pathFile.Replace(siteRoot, "").Replace("\\","/");
             }
         }
         protected void btShow_Click(object sender, EventArgs e)

@@ -102,23 +102,23 @@ namespace EFT_Proj.DAL.Repo
             var holidayData = DB.Holidays.Where(h => h.DateOff >= startDay).OrderBy(h => h.DateOff).ToList();
             var daySetFriday = DB.EFTSettings.FirstOrDefault(s => s.Name == DALSettings.IsFridayOpen);
             var daySetSaturday = DB.EFTSettings.FirstOrDefault(s => s.Name == DALSettings.IsSaturdayOpen);
-            bool j;
-            bool k;
+            bool isFridayOpen;
+            bool isSaturdayOpen;
             // A missing, empty or unparsable flag counts as closed.
-            if (daySetFriday == null || String.IsNullOrEmpty(daySetFriday.Value) || !bool.TryParse(daySetFriday.Value, out j))
+            if (daySetFriday == null || String.IsNullOrEmpty(daySetFriday.Value) || !bool.TryParse(daySetFriday.Value, out isFridayOpen))
             {
-                j = false;
+                isFridayOpen = false;
             }
-            if (daySetSaturday == null || String.IsNullOrEmpty(daySetSaturday.Value) || !bool.TryParse(daySetSaturday.Value, out k))
+            if (daySetSaturday == null || String.IsNullOrEmpty(daySetSaturday.Value) || !bool.TryParse(daySetSaturday.Value, out isSaturdayOpen))
             {
-                k = false;
+                isSaturdayOpen = false;
             }
             // Ends only when an open day is found. With Friday and Saturday both closed and a
             // holiday on Sunday, a Friday start returns Monday.
             while (true)
             {
-                if (((j || startDate.AddDays(initialDateIncCount).Date.DayOfWeek != DayOfWeek.Friday))
-                 && (k || startDate.AddDays(initialDateIncCount).Date.DayOfWeek != DayOfWeek.Saturday)
+                if (((isFridayOpen || startDate.AddDays(initialDateIncCount).Date.DayOfWeek != DayOfWeek.Friday))
+                 && (isSaturdayOpen || startDate.AddDays(initialDateIncCount).Date.DayOfWeek != DayOfWeek.Saturday)
                  && !holidayData.Any(x => x.DateOff.Date.Equals(startDate.AddDays(initialDateIncCount).Date)))
                 {
                     break;

@@ -779,11 +779,11 @@ namespace EFT_Proj.DAL.Repo
 
         public void InsertOrUpdateCBSInfo(long edrId, string ftNo, bool saveNeeded = true)
         {
-            var xxe = DB.EdrInCBSInfoes.Where(x => x.EdrInId == edrId).FirstOrDefault();
-            if (xxe != null)
+            var cbsInfo = DB.EdrInCBSInfoes.Where(x => x.EdrInId == edrId).FirstOrDefault();
+            if (cbsInfo != null)
             {
-                xxe.FtNo = ftNo;
-                xxe.CBSAuthorized = true;
+                cbsInfo.FtNo = ftNo;
+                cbsInfo.CBSAuthorized = true;
             }
             else
             {
@@ -809,10 +809,10 @@ namespace EFT_Proj.DAL.Repo
         {
             // A missing CBS row is skipped silently, but SaveAll still runs and commits any other
             // pending changes.
-            var xxe = DB.EdrInCBSInfoes.Where(x => x.EdrInId == edrId).FirstOrDefault();
-            if (xxe != null)
+            var cbsInfo = DB.EdrInCBSInfoes.Where(x => x.EdrInId == edrId).FirstOrDefault();
+            if (cbsInfo != null)
             {
-                xxe.CBSAuthorized = true;
+                cbsInfo.CBSAuthorized = true;
             }
 
             SaveAll();
@@ -826,14 +826,14 @@ namespace EFT_Proj.DAL.Repo
         {
             try
             {
-                var xxe = GetEdrOutById(edrOutId);
-                if (xxe == null)
+                var edrOut = GetEdrOutById(edrOutId);
+                if (edrOut == null)
                 {
                     throw new Exception("Item Not Found");
                 }
                 else
                 {
-                    xxe.FtNo = t24TxId;
+                    edrOut.FtNo = t24TxId;
                     SaveAll();
                     IsError = false;
                     errMessge = "Update Successful";
@@ -851,10 +851,10 @@ namespace EFT_Proj.DAL.Repo
         {
             try
             {
-                EdrOutExtraData xxe = DB.EdrOutExtraDatas.Where(x => x.EdrOutId == edroutId).FirstOrDefault();
-                if (xxe != null)
+                EdrOutExtraData extraData = DB.EdrOutExtraDatas.Where(x => x.EdrOutId == edroutId).FirstOrDefault();
+                if (extraData != null)
                 {
-                    xxe.ReturnProcessed = processed;
+                    extraData.ReturnProcessed = processed;
                 }
                 else
                 {
