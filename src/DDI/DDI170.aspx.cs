@@ -244,7 +244,7 @@ namespace EFT_Proj.DDI {
                 LinkButton btn = (LinkButton)sender;
                 HiddenField field = (HiddenField)btn.Parent.FindControl("hdBatchID");
                 long batchid = Convert.ToInt64(field.Value);
-                DDIBatchOut batchOut = (DDIBatchOut)batchRepo.GetDDIBatchOutById(batchid);
+                DDIBatchOut batchOut = batchRepo.GetDDIBatchOutById(batchid);
                 if (batchOut != null) {
                     gridviewItems.DataBindShortcut(batchOut.DDIOuts);
                     FillBatchDetails(batchOut);
@@ -280,7 +280,7 @@ namespace EFT_Proj.DDI {
                 if (string.IsNullOrWhiteSpace(tbDescription.Text)) {
                     throw new Exception("Mandatory Field Missing: Company Description");
                 }
-                DDIBatchOut batch = (DDIBatchOut)batchRepo.GetDDIBatchOutById(getBatchIDFromLabel());
+                DDIBatchOut batch = batchRepo.GetDDIBatchOutById(getBatchIDFromLabel());
                 batch.CompanyEntryDesc = tbDescription.Text;
                 batch.CompanyDiscretionaryData = tbDiscData.Text;
                 batch.Status = (int)DDIBatchOutStatus.CheckerReady;
