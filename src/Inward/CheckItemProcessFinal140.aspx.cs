@@ -265,16 +265,6 @@ namespace EFT_Proj.Inward
                     ShowMessage(true, "Item already marked as Return.");
                     return;
                 }
-                if (edr.Status == (int)EFTInStatus.InwardCheckerAccepted)
-                {
-                    ShowMessage(true, "Item already Accepted.");
-                    return;
-                }
-                if (edr.Status == (int)EFTInStatus.InwardCheckerReturnedFinal)
-                {
-                    ShowMessage(true, "Item already marked as Return.");
-                    return;
-                }
 
                 if (button.ID == "Accept")
                 {
