@@ -152,76 +152,38 @@ namespace EFT_Proj.DAL.Repo
 
         internal void AddMultipleEdrOutExtraDataForChecker(List<long> edrOutIdList, long checkerId, bool isNeedToSave = true)
         {
-            try
+            foreach (var item in edrOutIdList)
             {
-                foreach (var item in edrOutIdList)
+                EdrOutExtraData edrOutExtradata = DB.EdrOutExtraDatas.Where(x => x.EdrOutId == item).FirstOrDefault();
+                if (edrOutExtradata != null)
                 {
-                    EdrOutExtraData edrOutExtradata = DB.EdrOutExtraDatas.Where(x => x.EdrOutId == item).FirstOrDefault();
-                    if (edrOutExtradata != null)
-                    {
-                        edrOutExtradata.CheckerId = checkerId;
-                        edrOutExtradata.CheckerTime = DateTime.Now;
-                    }
-                    else
-                    {
-                        DB.EdrOutExtraDatas.Add(new EdrOutExtraData() { EdrOutId = item, CheckerId = checkerId, CheckerTime = DateTime.Now });
-                    }
+                    edrOutExtradata.CheckerId = checkerId;
+                    edrOutExtradata.CheckerTime = DateTime.Now;
                 }
-                // Passing false leaves the checker changes pending so they can be committed
-                // together with other changes in a later save on the same context.
-                if (isNeedToSave)
+                else
                 {
-                    DB.SaveChanges();
+                    DB.EdrOutExtraDatas.Add(new EdrOutExtraData() { EdrOutId = item, CheckerId = checkerId, CheckerTime = DateTime.Now });
                 }
             }
-            catch (Exception ex)
+            // Passing false leaves the checker changes pending so they can be committed
+            // together with other changes in a later save on the same context.
+            if (isNeedToSave)
             {
-                throw;
+                DB.SaveChanges();
             }
         }
 
         //// Checker used for adding FtNum
         internal void AddMultipleEdrOutExtraDataForCheckerAndFt(List<long> edrOutIdList, long checkerId, string t24FtNo, bool isNeedToSave = true)
         {
-            try
+            foreach (var itemId in edrOutIdList)
             {
-                foreach (var itemId in edrOutIdList)
-                {
-                    EdrOutExtraData edrOutExtradata = DB.EdrOutExtraDatas.Where(x => x.EdrOutId == itemId).FirstOrDefault();
-                    // The EdrOut must exist for every id, since FtNo is set without a null check;
-                    // a missing id throws, the exception reaches the caller, and nothing is saved
-                    // for any item in the list.
-                    var currentEdrOut = DB.EdrOuts.Where(x => x.EdrOutId == itemId).FirstOrDefault();
-                    currentEdrOut.FtNo = t24FtNo;
-                    if (edrOutExtradata != null)
-                    {
-                        edrOutExtradata.CheckerId = checkerId;
-                        edrOutExtradata.CheckerTime = DateTime.Now;
-                    }
-                    else
-                    {
-                        DB.EdrOutExtraDatas.Add(new EdrOutExtraData() { EdrOutId = itemId, CheckerId = checkerId, CheckerTime = DateTime.Now });
-                    }
-                }
-                if (isNeedToSave)
-                {
-                    DB.SaveChanges();
-                }
-            }
-            catch (Exception ex)
-            {
-                throw;
-            }
-        }
-        internal void AddMultipleEdrOutExtraDataForCheckerAndFt(EdrOut item, long checkerId, string t24FtNo, bool isNeedToSave = true)
-        {
-            try
-            {
-                var itemId = item.EdrOutId;
                 EdrOutExtraData edrOutExtradata = DB.EdrOutExtraDatas.Where(x => x.EdrOutId == itemId).FirstOrDefault();
-                // Sets FtNo on the object passed in, which is saved only if that object is tracked
-                // by this context.
-                item.FtNo = t24FtNo;
+                // The EdrOut must exist for every id, since FtNo is set without a null check;
+                // a missing id throws, the exception reaches the caller, and nothing is saved
+                // for any item in the list.
+                var currentEdrOut = DB.EdrOuts.Where(x => x.EdrOutId == itemId).FirstOrDefault();
+                currentEdrOut.FtNo = t24FtNo;
                 if (edrOutExtradata != null)
                 {
                     edrOutExtradata.CheckerId = checkerId;
@@ -231,14 +193,31 @@ namespace EFT_Proj.DAL.Repo
                 {
                     DB.EdrOutExtraDatas.Add(new EdrOutExtraData() { EdrOutId = itemId, CheckerId = checkerId, CheckerTime = DateTime.Now });
                 }
-                if (isNeedToSave)
-                {
-                    DB.SaveChanges();
-                }
             }
-            catch (Exception ex)
+            if (isNeedToSave)
             {
-                throw;
+                DB.SaveChanges();
+            }
+        }
+        internal void AddMultipleEdrOutExtraDataForCheckerAndFt(EdrOut item, long checkerId, string t24FtNo, bool isNeedToSave = true)
+        {
+            var itemId = item.EdrOutId;
+            EdrOutExtraData edrOutExtradata = DB.EdrOutExtraDatas.Where(x => x.EdrOutId == itemId).FirstOrDefault();
+            // Sets FtNo on the object passed in, which is saved only if that object is tracked
+            // by this context.
+            item.FtNo = t24FtNo;
+            if (edrOutExtradata != null)
+            {
+                edrOutExtradata.CheckerId = checkerId;
+                edrOutExtradata.CheckerTime = DateTime.Now;
+            }
+            else
+            {
+                DB.EdrOutExtraDatas.Add(new EdrOutExtraData() { EdrOutId = itemId, CheckerId = checkerId, CheckerTime = DateTime.Now });
+            }
+            if (isNeedToSave)
+            {
+                DB.SaveChanges();
             }
         }
 
