@@ -75,7 +75,7 @@ namespace EFT_Proj.Outward
                 var edrOutid = Convert.ToInt64(filldId.Value);
                 var lockedBatch = batchRepo.GetLockedOutBatchWithStatus(UserName, BatchOutStatus.MakerRemake);
                 var edrOutItem = batchRepo.GetEdrOutById(edrOutid);
-                if (lockedBatch == null || edrOutItem == null || edrOutItem.BatchOut == null || edrOutItem.BatchOut.BatchOutId != lockedBatch.BatchOutId)
+                if (lockedBatch == null || edrOutItem == null || edrOutItem.BatchOutIdFK != lockedBatch.BatchOutId)
                 {
                     ShowMessage(true, "Item not found in the locked batch.");
                     return;
