@@ -162,7 +162,7 @@ namespace EFT_Proj.Tests
             m.Post(M + "tbAmount", "1600", M + "tbPaymentInfo", "Dec salary", M + "btUpdateItem", "Update");
             Assert.Equal("Item Information Updated Successfully.", Message(m));
             // Saved again as the page shows it, the payment info keeps its one sender prefix.
-            var shown = WebUtility.HtmlDecode(Regex.Match(m.Click(">" + receiver + " Two<", "Edit").Html, "value=\"([^\"]*)\" name=\"" + Regex.Escape(M) + "tbPaymentInfo\"").Groups[1].Value);
+            var shown = WebUtility.HtmlDecode(Regex.Match(m.Click(">" + receiver + " Two<", "Edit").Html, "value=\"([^\"]*)\"[^>]*id=\"ctl00_MainContent_tbPaymentInfo\"").Groups[1].Value);
             Assert.StartsWith("Sender ", shown);
             m.Post(M + "tbPaymentInfo", shown, M + "btUpdateItem", "Update");
             Assert.Equal(shown, Browser.Sql("SELECT PaymentInfo FROM EdrOut WHERE BatchOutIdFK = " + id + " AND AmountCr = 400;"));
