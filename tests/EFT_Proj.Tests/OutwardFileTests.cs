@@ -29,9 +29,13 @@ namespace EFT_Proj.Tests
                 "\"rcvName\":\"" + receiver + "\",\"recEmail\":\"debtor@localhost\",\"ftNo\":\"FTAPI0001\"}]}";
         }
 
+        // After the day's closing time (appSetting DayClosingTime) the API dates the batch on the next working day; the tests date it today, as in working hours.
         internal static string ApiBatch(string receiver, string side = "Credit", string code = "22", string currency = "BDT", string amount = "321.50", string senderEmail = "")
         {
-            return Regex.Match(Api(ApiJson(receiver, side: side, code: code, currency: currency, amount: amount, senderEmail: senderEmail)), "\"BatchId\":(\\d+)").Groups[1].Value;
+            var id = Regex.Match(Api(ApiJson(receiver, side: side, code: code, currency: currency, amount: amount, senderEmail: senderEmail)), "\"BatchId\":(\\d+)").Groups[1].Value;
+            Browser.Sql("UPDATE BatchOut SET EffectiveEntryDate = date('now', 'localtime') || ' 00:00:00' WHERE BatchOutId = " + id + ";" +
+                " UPDATE EdrOut SET SettlementDate = date('now', 'localtime') || ' 00:00:00' WHERE BatchOutIdFK = " + id + ";");
+            return id;
         }
 
         // Generates and sends one batch on Outward/OutwardUpload; gives the file name.
