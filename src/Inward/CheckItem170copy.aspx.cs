@@ -173,6 +173,7 @@ namespace EFT_Proj.Inward
         /// </summary>
         protected void CreditBulkHonor_Click(object sender, EventArgs e)
         {
+            if (!IsAdmin()) CheckOperationPermission();
             var errorMessages = new Dictionary<long, string>();
             var bt = sender as Button;
             var selected = GetSelected(gridviewTxList, "creditMultiCheckerHidden");

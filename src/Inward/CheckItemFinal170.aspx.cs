@@ -145,6 +145,7 @@ namespace EFT_Proj.Inward
 
         protected void CreditBulkHonor_Click(object sender, EventArgs e)
         {
+            if (!IsAdmin()) CheckOperationPermission();
             var button = sender as Button;
             var selectedItems = GetSelected(gridviewTxList, "creditMultiCheckerHidden");
             if (selectedItems.Count <= 0)

@@ -58,7 +58,7 @@ namespace EFT_Proj.Inward
             }
         }
 
-        private static void MoveBackToOutgoing(string filename, string pathOutReturn, string pathComplete)
+        internal static void MoveBackToOutgoing(string filename, string pathOutReturn, string pathComplete)
         {
             try
             {

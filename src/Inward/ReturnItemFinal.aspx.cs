@@ -64,7 +64,8 @@ namespace EFT_Proj.Inward
         private void ShowItemCount()
         {
             // Reads back the data sources bound by Initiate. If the date text did not parse, no
-            // binding happened and DataSource is null, so Count throws.
+            // binding happened and there is nothing to count.
+            if (gridviewTxList.DataSource == null) return;
             var itemCount = ((IEnumerable<DAL.EFTModel.EdrBatchIn>)gridviewTxList.DataSource).Count();
             var sentCount = ((IEnumerable<DAL.EFTModel.EdrBatchIn>)gridviewSent.DataSource).Count();
             ShowMessage(true, "Items: " + itemCount + ". Sent: " + sentCount);
@@ -311,7 +312,7 @@ namespace EFT_Proj.Inward
                 try
                 {
                     // The file moves into the complete folder before uploading, so a second call
-                    // for the same name fails at this move. Paths are joined by plain
+                    // for a file already sent fails at this move. Paths are joined by plain
                     // concatenation, so the configured folders must end with a separator.
                     System.IO.File.Move(pathOutReturn + filename, pathOutReturn + pathComplete + filename);
                 }
@@ -323,8 +324,8 @@ namespace EFT_Proj.Inward
                 FTP _Ftp = new FTP(DALSettings.FTP_ftp + ip + ftpUploadPathOutReturn, name, pass);
                 var fileInfo = FileUtil.getFileInfo(pathOutReturn + pathComplete, filename);
 
-                // A false result covers both a missing file and an FTP connection failure. The
-                // file stays in the complete folder either way.
+                // A false result covers both a missing file and an FTP connection failure. Either
+                // way the file goes back to the outgoing folder for another try.
                 if (_Ftp.UploadFile(fileInfo))
                 {
                     error = "Successfully Sent " + filename;
@@ -333,6 +334,7 @@ namespace EFT_Proj.Inward
                 else
                 {
                     error = "Error. No File or FTP Connection Error.";
+                    FtpUtility.MoveBackToOutgoing(filename, pathOutReturn, pathComplete);
                     return false;
                 }
 
@@ -340,6 +342,7 @@ namespace EFT_Proj.Inward
             catch (Exception ex)
             {
                 error = ex.Message;
+                FtpUtility.MoveBackToOutgoing(filename, pathOutReturn, pathComplete);
                 return false;
             }
         }

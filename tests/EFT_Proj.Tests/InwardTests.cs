@@ -48,7 +48,8 @@ namespace EFT_Proj.Tests
 
         // Lists the day's credits on the page, ticks the item's check box (turning the pages until it shows) through the
         // box's postback and presses the page's button, each post with the select-all radio that the page rendered checked, as a browser does.
-        static Browser TickAndPress(Browser b, string page, string edrInId, string button)
+        // Whatever beforePress does happens between the tick and the press.
+        static Browser TickAndPress(Browser b, string page, string edrInId, string button, Action beforePress = null)
         {
             string[] list = { M + "tbsettDate", Today, M + "ddTransactionType", "2", M + "ddlSession", "-1" };
             Func<string[], string[]> fields = others => list.Concat(b.Checked(M + "selectItems")).Concat(others).ToArray();
@@ -59,10 +60,24 @@ namespace EFT_Proj.Tests
             var box = Regex.Match(row, "name=\"([^\"]*creditMultiChecker)\"").Groups[1].Value;
             b.PostBack(box, "", fields(new[] { box, "on" }));
             Assert.Empty(b.Checked(M + "selectItems")); // one of several rows ticked: neither "Select all" nor "Select none"
+            if (beforePress != null) beforePress();
             return b.Post(fields(new[] { box, "on", M + "CreditBulkHonor", button }));
         }
 
         static string Status(string edrInId) { return Browser.Sql("SELECT Status FROM EdrIn WHERE EdrInId = " + edrInId + ";"); }
+
+        // The user ticks the item before the return cut-off time (BranchOutRetTime) and presses after it; gives the path the press ends on.
+        static string PressedAfterTheCutOff(string user, string password, string page, string edrInId, string button)
+        {
+            try
+            {
+                return TickAndPress(new Browser().SignIn(user, password), page, edrInId, button, () => Browser.Sql("UPDATE EFTSetting SET Value = '00:00' WHERE Name = 'BranchOutRetTime';")).Path;
+            }
+            finally
+            {
+                Browser.Sql("UPDATE EFTSetting SET Value = '23:59' WHERE Name = 'BranchOutRetTime';");
+            }
+        }
 
         [Fact]
         public void InwardFileIsLoadedForItsBranchOnceAndABadFileIsLoggedAsAParsingError()
@@ -81,6 +96,15 @@ namespace EFT_Proj.Tests
             b = Load("Inward", "Inward/Download170.aspx", "bad" + trace + ".xml", "<EFT><FHR></EFT>");
             Assert.Contains("Parsing Error", b.Html);
             Assert.Equal(errors + 1, int.Parse(Browser.Sql("SELECT COUNT(*) FROM ActionLog WHERE Type = 101 AND Details LIKE 'Parsing Error%';")));
+
+            // A file whose second item has an unreadable amount loads neither item.
+            var good = Trace();
+            var bad = good.Substring(0, 14) + (good[14] == '9' ? '0' : (char)(good[14] + 1));
+            var file = InwardFile(good, "0001001000002", "Karim Enterprise", "000000075025");
+            var item = Regex.Match(file, "<EDR>.*</ADR>\r\n", RegexOptions.Singleline).Value;
+            b = Load("Inward", "Inward/Download170.aspx", good + ".xml", file.Replace(item, item + item.Replace(good, bad).Replace("000000075025", "0000000750x5")));
+            Assert.Contains("Input string was not in a correct format.", b.Html);
+            Assert.Equal("0", Browser.Sql("SELECT COUNT(*) FROM EdrIn WHERE TraceNumber IN ('" + good + "', '" + bad + "');"));
         }
 
         [Fact]
@@ -108,6 +132,7 @@ namespace EFT_Proj.Tests
             var id = LoadedCredit(Trace());
             var other = LoadedCredit(Trace(), "000000010000");
             var before = OutwardTests.Balance("0001001000002");
+            Assert.Equal("/UnAuthorized.aspx", PressedAfterTheCutOff("maker1", "maker123", "Inward/CheckItem170.aspx", id, "Accept"));
             var m = TickAndPress(new Browser().SignIn("maker1", "maker123"), "Inward/CheckItem170.aspx", id, "Accept");
             Assert.StartsWith("CBS ::: 1 item(s) succeed", Message(m));
             Assert.Equal("51|0", Status(id) + "|" + Status(other));
@@ -127,6 +152,7 @@ namespace EFT_Proj.Tests
             foreach (var item in new[] { id, other })
                 new Browser().SignIn("maker1", "maker123").Get("Inward/CheckItemProcess170.aspx?edrId=" + item).Post("Accept", "Accept");
             var before = OutwardTests.Balance("0001001000002");
+            Assert.Equal("/UnAuthorized.aspx", PressedAfterTheCutOff("checker1", "checker123", "Inward/CheckItemFinal170.aspx", id, "Honour"));
             var c = TickAndPress(new Browser().SignIn("checker1", "checker123"), "Inward/CheckItemFinal170.aspx", id, "Honour");
             Assert.StartsWith("CBS ::: 1 item(s) succeed", Message(c));
             Assert.Equal("20|51", Status(id) + "|" + Status(other));
@@ -160,7 +186,9 @@ namespace EFT_Proj.Tests
             // Return files (named by the return's EdrIn id) and dishonour files (by EdrOut id) share EFTRet_<date>_<bank>_<id>,
             // so the return's id is kept clear of the day's dishonours.
             Browser.Sql("UPDATE sqlite_sequence SET seq = max(seq, (SELECT max(EdrOutId) FROM EdrOut)) WHERE name = 'EdrIn';");
-            var r = new Browser().SignIn("checker1", "checker123").Get("Inward/ReturnItemFinal.aspx").Post(M + "tbsettDate", Today, M + "ButtonTxList", "Show");
+            var r = new Browser().SignIn("checker1", "checker123").Get("Inward/ReturnItemFinal.aspx").Post(M + "tbsettDate", "31/02/2026", M + "ButtonTxList", "Show");
+            Assert.Contains("name=\"" + M + "ButtonTxList\"", r.Html); // a date that doesn't read lists nothing, and the page stays
+            r.Post(M + "tbsettDate", Today, M + "ButtonTxList", "Show");
             r.Click("hdEdrInId\" value=\"" + id + "\"", "Generate and send");
             var file = Browser.Sql("SELECT FilenameItem FROM EdrIn WHERE ParentEdrIn = " + id + ";");
             Assert.Equal("Successfully Created and Sent: " + file, Message(r));

@@ -1,3 +1,5 @@
+using System.Data.Entity;
+using System.Linq;
 using System.Web;
 
 using EFT_Proj.DAL.EFTModel;
@@ -33,6 +35,15 @@ namespace EFT_Proj.DAL.Repo
         {
             this.DB.SaveChanges();
 
+        }
+
+        /// <summary>
+        /// Drops the changes tracked since the last save, so that a later save does not commit them.
+        /// </summary>
+        public void DiscardChanges()
+        {
+            foreach (var entry in DB.ChangeTracker.Entries().Where(e => e.State != EntityState.Unchanged).ToList())
+                entry.State = EntityState.Detached;
         }
 
         /// <summary>

@@ -146,6 +146,7 @@ namespace EFT_Proj.DAL.Repo
             }
             catch (Exception ex)
             {
+                DiscardChanges();
                 // Best-effort log of the failure, written before the error is rethrown with the
                 // text collected so far.
                 try
@@ -266,6 +267,7 @@ namespace EFT_Proj.DAL.Repo
             }
             catch (Exception ex)
             {
+                DiscardChanges();
                 throw new EftException(ex.Message + (ex.InnerException != null ? ex.InnerException.Message : ""), ex);
             }
         }

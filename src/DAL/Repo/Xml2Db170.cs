@@ -39,9 +39,9 @@ namespace EFT_Proj.DAL.Repo
 
         /// <summary>
         /// Imports every non-return batch of a parsed file. An EftException on one item is logged
-        /// and skipped. Any other exception aborts the file; because SaveAll has not run at that
-        /// point, nothing from the file is saved. Returns the item errors followed by the per-item
-        /// report.
+        /// and skipped. Any other exception aborts the file; its pending changes are discarded
+        /// before the error is logged, so nothing from the file is saved. Returns the item errors
+        /// followed by the per-item report.
         /// </summary>
         public string InsertEFT(global::EFT eft, string fileName, string userName, long branchId, int currency, int session, bool allowDuplicateTrace = false)
         {
@@ -132,6 +132,7 @@ namespace EFT_Proj.DAL.Repo
             }
             catch (Exception ex)
             {
+                DiscardChanges();
                 try
                 {
                     DB.ActionLogs.Add(new ActionLog
@@ -144,7 +145,7 @@ namespace EFT_Proj.DAL.Repo
                     SaveAll();
                 }
                 catch { }
-                // Any item already added to the context is not saved. The message carries the
+                // Items already added to the context were discarded above. The message carries the
                 // partial report so the log shows how far parsing got.
                 throw new EftException(report + " " + ex.Message + (ex.InnerException != null ? ex.InnerException.Message : ""), ex);
             }
@@ -248,7 +249,7 @@ namespace EFT_Proj.DAL.Repo
             }
             catch (Exception ex)
             {
-
+                DiscardChanges();
                 // No action log is written on this path, unlike in InsertEFT.
                 throw new EftException(ex.Message + (ex.InnerException != null ? ex.InnerException.Message : ""), ex);
             }
