@@ -28,5 +28,16 @@ namespace EFT_Proj.Tests
             Assert.True(repo.UnlockUser("maker1", out message));
             Assert.False(repo.CheckLogin("maker1", "maker123", "on").IsError);
         }
+
+        [Fact]
+        public void OnlyAnActiveUserIsSignedInByUserId()
+        {
+            int result;
+            Assert.NotEqual(0, new UserRepository().CheckLogin("maker1", "maker123", out result));
+            using (var db = new EFT_NewEntities())
+                db.Database.ExecuteSqlCommand("UPDATE UserEFT SET ActivityStatus = 1 WHERE Name = 'maker1'");
+            Assert.Equal(0, new UserRepository().CheckLogin("maker1", "maker123", out result));
+            Assert.Equal(-1, result);
+        }
     }
 }

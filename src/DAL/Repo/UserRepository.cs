@@ -119,14 +119,14 @@ namespace EFT_Proj.DAL.Repo
         }
         /// <summary>
         /// Returns the user id on a match and 0 otherwise. userOrEmployee is 0 on success, -1 on a
-        /// bad name or password and 1 when the lookup throws. This overload ignores ActivityStatus.
+        /// bad name or password and 1 when the lookup throws. Only active users (status 0) match.
         /// </summary>
         public long CheckLogin(string pUserName, string pPassword, out int userOrEmployee)
         {
             long userID =0;
             try
             {
-                UserEFT oUser = DB.UserEFTs.Where(u => u.Name == pUserName).FirstOrDefault();
+                UserEFT oUser = DB.UserEFTs.Where(u => u.Name == pUserName && u.ActivityStatus == 0).FirstOrDefault();
                 if (oUser != null && DALUtilities.CompareBytes(oUser.Password, DALUtilities.GetPasswordByteArray(pPassword)))
                 {
                     userOrEmployee = 0;
