@@ -95,6 +95,10 @@ namespace EFT_Proj.Tests
 
             var c = Lock("checker1", "checker123", "Outward/OutwardChecker170.aspx", id);
             Assert.Contains(receiver, c.Html);
+            // An item that can't be posted stops the run; the item posted before it is not posted again on the next run.
+            Browser.Sql("UPDATE EdrOut SET ReceiverName = NULL WHERE BatchOutIdFK = " + id + " AND AmountCr = 700;");
+            Assert.StartsWith("Failed: ", Message(c.Post(M + "ButtonProcessItems", "Process items")));
+            Browser.Sql("UPDATE EdrOut SET ReceiverName = '" + receiver + " Edited' WHERE BatchOutIdFK = " + id + " AND AmountCr = 700;");
             c.Post(M + "ButtonProcessItems", "Process items").Post(M + "ButtonProcessItems", "Process items").Post(M + "ButtonYes", "Yes");
             Assert.Equal("Success: ReadyToSend", Message(c));
             Assert.Equal("30|0", Browser.Sql("SELECT Status, Locked FROM BatchOut WHERE BatchOutId = " + id + ";"));

@@ -447,8 +447,8 @@ namespace EFT_Proj.DAL.Repo
                             reqModel.CurrencyName = ((Currency)currency).ToString();
                             reqModel.Amount = item.AmountCr.ToString("0.00");
                             // PaymentInfo, DfiAccountNumber and ReceiverName are trimmed without a
-                            // null check. A null value throws, which aborts the whole loop and
-                            // skips the save below.
+                            // null check. A null value throws, which aborts the rest of the loop;
+                            // items posted before it are already saved.
                             reqModel.PaymentDetailsOrInfo = item.PaymentInfo.Trim();
                             reqModel.t24TxId = null;
                             reqModel.IncludeChargeParams = false;
@@ -486,8 +486,9 @@ namespace EFT_Proj.DAL.Repo
                             {
                                 item.Status = (int)EdrEntryStatus.CheckerFullyApproved; ;
                                 // The T24 id is taken from the mode "1" response, which is the
-                                // only successful result when this branch runs.
-                                AddMultipleEdrOutExtraDataForCheckerAndFt(item, checkerId, cbsResult.T24TxId, false);
+                                // only successful result when this branch runs. The posted item is
+                                // saved at once, so a later failure cannot have it posted again.
+                                AddMultipleEdrOutExtraDataForCheckerAndFt(item, checkerId, cbsResult.T24TxId, true);
 
                                 #region Mails
                                 // Extra data is read back after it is written so the stored sender
@@ -525,9 +526,7 @@ namespace EFT_Proj.DAL.Repo
                             }
                         }
                     }
-                    // All status changes and extra data for the batch are saved in one call at the
-                    // end. An exception before this point loses the status updates for items that
-                    // were already posted to CBS.
+                    // The CoreError statuses of failed items are saved here, at the end.
                     this.SaveAll();
                     return true;
                 }
