@@ -198,6 +198,8 @@ namespace EFT_Proj.Admin {
 					});
 				}
 			}
+			repo.DB.OtherBranches.AddRange(newList);
+			repo.DB.SaveChanges();
 		}
 
 		private void BRIRAZO_RoutingNo() {
